@@ -1,0 +1,16 @@
+using System.Data.SqlClient;
+using Bralavia.Business.Cage.Domain.Entities;
+using Bralavia.Constants.Legacy;
+using Bralavia.Enums;
+using WELVOLIA.Common;
+
+namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces
+{
+  public interface ICageStockQuery : IBaseQuery
+  {
+    /// <summary>
+    /// Returns the SQL text for updating the cage stock.
+    /// </summary>
+    string GetSqlUpdateCageStock();
+  }
+}

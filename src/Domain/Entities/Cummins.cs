@@ -685,7 +685,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
       Int32 _imported_file_idx_machine_id;
       TerminalInfo _terminal_info;
       GamingTableInfo _gaming_table_info = null;
-      String _national_currency = CurrencyExchange.GetNationalCurrency();
+      String _national_currency = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
 
       if (m_validated_currency_lines == null)
         return;
@@ -874,7 +874,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
       DenominationCount _den_count;
       Int32 _num_items = 0;
       Decimal[] _denominations;
-      String _national_currency = CurrencyExchange.GetNationalCurrency();
+      String _national_currency = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
 
       // The number of columns to read depends on whether the selected import currency is the
       // national one, while the denomination table depends on the terminal's currency. Both lists
@@ -1156,7 +1156,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
     {
       try
       {
-        String _national_currency = CurrencyExchange.GetNationalCurrency();
+        String _national_currency = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
         int _num_items = m_import_info.Currency == _national_currency ? m_currency_num_items : m_currency_num_items_dual;
 
         switch (m_import_format)

@@ -1,4 +1,5 @@
 using Bralavia.Constants.Legacy;
+using FileCollection = Bralavia.Constants.Legacy.FileCollection;
 
 namespace Bralavia.Business.Cage.Domain.Entities
 {

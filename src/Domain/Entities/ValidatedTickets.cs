@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Bralavia.Constants.Legacy;
+using FileCollection = Bralavia.Constants.Legacy.FileCollection;
 using WELVOLIA.Common;
 
 namespace Bralavia.Business.Cage.Domain.Entities

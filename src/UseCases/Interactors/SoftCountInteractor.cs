@@ -11,6 +11,8 @@ using Bralavia.Logger;
 using Bralavia.Business.Cage.Domain.Entities;
 using Bralavia.Constants;
 using Bralavia.Constants.Legacy;
+using Cages = Bralavia.Constants.Legacy.Cages;
+using FileCollection = Bralavia.Constants.Legacy.FileCollection;
 using Bralavia.Enums;
 using Bralavia.Cage.Application.Interfaces.Controllers.Interfaces;
 using Bralavia.Cage.Application.Controllers;
@@ -1266,11 +1268,11 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                 _cashier_movement = new CashierMovementsTable(_cashier_session_info);
                 if (CashierInfo.IsFloorDualCurrencyEnabled() && UserType == GU_USER_TYPE.SYS_PROMOBOX)
                 {
-                    Terminal.TerminalInfo _terminalInfo;
-                    Terminal.Trx_GetTerminalInfo(TerminalId, out _terminalInfo, Trx);
+                    WELVOLIA.Common.Terminal.TerminalInfo _terminalInfo;
+                    WELVOLIA.Common.Terminal.Terminal.Trx_GetTerminalInfo(TerminalId, out _terminalInfo, Trx);
                     if (string.IsNullOrEmpty(_terminalInfo.CurrencyCode))
                     {
-                        _terminalInfo.CurrencyCode = CurrencyExchange.GetNationalCurrency();
+                        _terminalInfo.CurrencyCode = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
                     }
                     _cashier_movement.Add(0, CASHIER_MOVEMENT.MB_DEPOSIT, AmountToDeposit, _mb_account_id,
                         _mb_holder_name, "", _terminalInfo.CurrencyCode);
@@ -1311,13 +1313,13 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     //MBCageManualDeposit: Bills
                     if ((Decimal)_dr["COLLECTED_BILL_AMOUNT"] > 0)
                     {
-                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_BILL_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 0, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, CageMeters.UpdateCageMetersOperationType.ADD, CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
+                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_BILL_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 0, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersOperationType.ADD, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
                         {
                             return false;
                         }
 
                         //GetCashDesk: Bills
-                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_BILL_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 10, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, CageMeters.UpdateCageMetersOperationType.ADD, CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
+                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_BILL_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 10, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersOperationType.ADD, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
                         {
                             return false;
                         }
@@ -1326,13 +1328,13 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     //MBCageManualDeposit: Ticket
                     if ((Decimal)_dr["COLLECTED_TICKET_AMOUNT"] > 0)
                     {
-                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_TICKET_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 0, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, CageMeters.UpdateCageMetersOperationType.ADD, CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
+                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_TICKET_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 0, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersOperationType.ADD, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
                         {
                             return false;
                         }
 
                         //GetCashDesk: Ticket
-                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_TICKET_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 9, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, CageMeters.UpdateCageMetersOperationType.ADD, CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
+                        if (!DataAccessManager.CageMetersRepository.UpdateCageMeters((Decimal)_dr["COLLECTED_TICKET_AMOUNT"], Decimal.Zero, (Int64)_dr["SESSION_ID"], 12, 9, GeneralParam.GetString("RegionalOptions", "CurrencyISOCode"), CageCurrencyType.Bill, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersOperationType.ADD, Bralavia.Constants.Legacy.CageMeters.UpdateCageMetersgetGetSessionMode.ByParameterId, out _value, out _level, Trx))
                         {
                             return false;
                         }
@@ -1407,11 +1409,11 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                 _cashier_movements = new CashierMovementsTable(_cashier_session_info);
                 if (CashierInfo.IsFloorDualCurrencyEnabled())
                 {
-                    Terminal.TerminalInfo _terminalInfo;
-                    Terminal.Trx_GetTerminalInfo(TerminalIdParam, out _terminalInfo, Trx);
+                    WELVOLIA.Common.Terminal.TerminalInfo _terminalInfo;
+                    WELVOLIA.Common.Terminal.Terminal.Trx_GetTerminalInfo(TerminalIdParam, out _terminalInfo, Trx);
                     if (string.IsNullOrEmpty(_terminalInfo.CurrencyCode))
                     {
-                        _terminalInfo.CurrencyCode = CurrencyExchange.GetNationalCurrency();
+                        _terminalInfo.CurrencyCode = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
                     }
                     _cashier_movements.Add(0, CASHIER_MOVEMENT.CLOSE_SESSION, 0, 0, "",
                         "", _terminalInfo.CurrencyCode);

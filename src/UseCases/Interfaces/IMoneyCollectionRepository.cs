@@ -16,7 +16,7 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// </summary>
         bool GetMoneyCollection(
           Int64 moneyCollectionId,
-          Constants.Legacy.Cages.CageOperationType operationType,
+          global::Bralavia.Constants.Legacy.Cages.CageOperationType operationType,
           Boolean isFillOutMovement,
           Int64 cageMovementId,
           SqlTransaction trx,
@@ -32,7 +32,7 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// </summary>
         bool GetMoneyCollection(
             Int64 moneyCollectionId,
-            Constants.Legacy.Cages.CageOperationType operationType,
+            global::Bralavia.Constants.Legacy.Cages.CageOperationType operationType,
             Boolean isFillOutMovement,
             Int64 cageMovementId,
             out TYPE_NEW_COLLECTION moneyCollectionData,
@@ -48,7 +48,7 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// </summary>
         bool GetMoneyCollectionDetails(
             Int64 moneyCollectionId,
-            Constants.Legacy.Cages.CageOperationType operationType,
+            global::Bralavia.Constants.Legacy.Cages.CageOperationType operationType,
             Boolean isFillOutMovement,
             Int64 cageMovementId,
             String terminalIsoCode,
@@ -119,20 +119,20 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// file1 and file2 and the two partial types are passed through together and should match
         /// the soft count being applied.
         /// </summary>
-        bool GetUpdateMoneyCollections(DataTable moneyCollections, Constants.Legacy.FileCollection.PartialCollectionType KeepingImportData, Constants.Legacy.FileCollection.PartialCollectionType PartialType, Int64 file1, Int64 file2, Int32 UserId, SqlTransaction trx);
+        bool GetUpdateMoneyCollections(DataTable moneyCollections, global::Bralavia.Constants.Legacy.FileCollection.PartialCollectionType KeepingImportData, global::Bralavia.Constants.Legacy.FileCollection.PartialCollectionType PartialType, Int64 file1, Int64 file2, Int32 UserId, SqlTransaction trx);
 
-        bool GetCollectedMoneyCollectionDetails(Int64 CollectionId, SqlTransaction trx, out DataTable MoneyCollectionDetail, Constants.Legacy.FileCollection.PartialCollectionType KeepingImportData);
+        bool GetCollectedMoneyCollectionDetails(Int64 CollectionId, SqlTransaction trx, out DataTable MoneyCollectionDetail, global::Bralavia.Constants.Legacy.FileCollection.PartialCollectionType KeepingImportData);
 
         /// <summary>
         /// Takes both a single id and a list, and the collection mode travels with them.
         /// </summary>
-        bool GetExpectedMoneyCollectionDetails(Int64 MoneyCollectionId, List<Int64> MoneyCollections, Constants.Legacy.SoftCountDefinitions.COLLECTION_MODE CollectionMode, SqlTransaction trx, out DataTable MoneyCollectionDetail);
+        bool GetExpectedMoneyCollectionDetails(Int64 MoneyCollectionId, List<Int64> MoneyCollections, global::Bralavia.Constants.Legacy.SoftCountDefinitions.COLLECTION_MODE CollectionMode, SqlTransaction trx, out DataTable MoneyCollectionDetail);
 
         /// <summary>
         /// Selects collections for a working day under the given mode. CollectionGT is a flag
         /// passed in as it stands.
         /// </summary>
-        bool GetSoftCountMoneyCollection(SqlTransaction trx, Constants.Legacy.SoftCountDefinitions.COLLECTION_MODE CollectionMode, DateTime WorkingDay, List<Int64> MoneyCollectionIds, Boolean CollectionGT, out DataTable MoneyCollection);
+        bool GetSoftCountMoneyCollection(SqlTransaction trx, global::Bralavia.Constants.Legacy.SoftCountDefinitions.COLLECTION_MODE CollectionMode, DateTime WorkingDay, List<Int64> MoneyCollectionIds, Boolean CollectionGT, out DataTable MoneyCollection);
         /// <summary>
         /// Fills the supplied row in place rather than returning a new one.
         /// </summary>

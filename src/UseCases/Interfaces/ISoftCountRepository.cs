@@ -3,6 +3,7 @@ using WELVOLIA.Common.Enums;
 using System.Data.SqlClient;
 using Bralavia.Business.Cage.Domain.Entities;
 using Bralavia.Constants.Legacy;
+using FileCollection = Bralavia.Constants.Legacy.FileCollection;
 
 namespace Bralavia.Business.Cage.UseCases.Interfaces
 {

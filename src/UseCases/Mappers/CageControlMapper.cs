@@ -154,7 +154,7 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
 
           // Starts with the national currency; the terminal currency from column 15 replaces it
           // only for the open cashier dialog with floor dual currency on.
-          CageControl.TerminalIsoCode = CurrencyExchange.GetNationalCurrency();
+          CageControl.TerminalIsoCode = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
 
           if (Bralavia.CommonExtended.CashierInfo.IsFloorDualCurrencyEnabled() && CageControl.OperationType == (Int16)CageControlOperationType.OpenCashierDialog)
           {

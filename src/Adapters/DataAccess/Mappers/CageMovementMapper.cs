@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Bralavia.Business.Cage.Domain.Entities;
 using Bralavia.Constants.Legacy;
+using Cages = Bralavia.Constants.Legacy.Cages;
 using Bralavia.Enums;
 using Bralavia.Logger;
 using System.Reflection;

@@ -1,3 +1,4 @@
+using CurrencyExchange = Bralavia.Business.Cage.Domain.Entities.CurrencyExchange;
 using System;
 using System.Data;
 using System.Xml;

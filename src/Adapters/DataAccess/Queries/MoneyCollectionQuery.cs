@@ -8,7 +8,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
   using Bralavia.Constants.Legacy.FileCollection;
   using Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces;
   using WELVOLIA.Common;
-  using Bralavia.Constants.Legacy.SoftCountDefinitions;
+  using static Bralavia.Constants.Legacy.SoftCountDefinitions;
 
   public class MoneyCollectionQuery : BaseQuery, IMoneyCollectionQuery
   {

@@ -4,6 +4,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
    using System.Text;
    using Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces;
    using Bralavia.Constants.Legacy;
+   using FileCollection = Bralavia.Constants.Legacy.FileCollection;
 
    /// <summary>
    /// All Queries that applies to Soft_Count. Database level.

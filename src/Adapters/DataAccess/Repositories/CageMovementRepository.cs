@@ -437,7 +437,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     if (CashierInfo.IsFloorDualCurrencyEnabled())
                     {
                         _sql_cmd.Parameters.Add("@pTerminalISOCode", SqlDbType.VarChar).Value = TableMoneyCollection.Rows[0][15].ToString();//ISO code
-                        _sql_cmd.Parameters.Add("@pNationalCurrency", SqlDbType.VarChar).Value = CurrencyExchange.GetNationalCurrency();
+                        _sql_cmd.Parameters.Add("@pNationalCurrency", SqlDbType.VarChar).Value = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
                     }
                     else
                     {

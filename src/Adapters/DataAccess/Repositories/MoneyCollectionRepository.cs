@@ -642,7 +642,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         _da.InsertCommand.Parameters.Add("@pIsoCode", SqlDbType.NVarChar).Value = IsoCode;
         // Only bills are written to the cage movement: rows with zero or fewer collected bills
         // were filtered out, and the currency type is fixed to Bill.
-        _da.InsertCommand.Parameters.Add("@pCageCurrencyType", SqlDbType.Int).Value = CageCurrencyType.Bill;
+        _da.InsertCommand.Parameters.Add("@pCageCurrencyType", SqlDbType.Int).Value = Bralavia.Enums.CageCurrencyType.Bill;
 
         _da.Update(_final_data);
 

@@ -32,7 +32,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces
 
     string GetSqlReadCollectionDetailsEditionMode(long CollectionId, short OperationType, bool PromoOrAcceptor);
 
-    string UpdateMovement(long MoneyCollectionId, Constants.Legacy.Cages.CageStatus Status, bool UserCage = false, bool CageSession = false);
+    string UpdateMovement(long MoneyCollectionId, global::Bralavia.Constants.Legacy.Cages.CageStatus Status, bool UserCage = false, bool CageSession = false);
 
     string InsertMovement(long RelatedMovementId);
 

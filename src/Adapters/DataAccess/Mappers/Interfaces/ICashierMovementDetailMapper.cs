@@ -1,0 +1,6 @@
+namespace Bralavia.Business.Cage.Adapters.DataAccess.Mappers.Interfaces
+{
+  public interface ICashierMovementDetailMapper : IBaseMapper
+  {
+  }
+}

@@ -1,0 +1,4 @@
+namespace Bralavia.Business.Cage.Common
+{
+  // Imported by the soft count importer; it holds no types.
+}

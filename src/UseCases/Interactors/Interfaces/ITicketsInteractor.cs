@@ -1,0 +1,6 @@
+namespace Bralavia.Business.Cage.UseCases.Interactors.Interfaces
+{
+  public interface ITicketsInteractor : IBaseInteractor
+  {
+  }
+}

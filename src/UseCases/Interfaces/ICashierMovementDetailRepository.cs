@@ -1,0 +1,6 @@
+namespace Bralavia.Business.Cage.UseCases.Interfaces
+{
+  public interface ICashierMovementDetailRepository : IBaseRepository
+  {
+  }
+}

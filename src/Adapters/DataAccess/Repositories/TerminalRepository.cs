@@ -93,9 +93,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
             {
                 using (var command = new SqlCommand(Queries.GetSqlGetTerminalTypeByFloorId(), trx.Connection, trx))
                 {
-                    // Binds the floor id to a parameter named @pCashierId, so the floor query text
-                    // must use that name.
-                    command.Parameters.Add("@pCashierId", SqlDbType.BigInt).Value = floorId;
+                    command.Parameters.Add("@pFloorId", SqlDbType.BigInt).Value = floorId;
 
                     var scalar = command.ExecuteScalar();
 

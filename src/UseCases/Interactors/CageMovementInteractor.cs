@@ -1463,10 +1463,12 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
             {
                 using (var trx = new DB_TRX())
                 {
-                    if (!GetUpdateCageMovements(movements))
+                    WELVOLIA.Common.Cage.GetCageDefaultSessionId(out Int64 cageSessionId, trx.SqlTransaction, VtsAssignation.Unassigned, 0);
+                    if (!GetUpdateCageMovements(movements, CommonCashierInformation.UserId, cageSessionId, trx.SqlTransaction))
                     {
                         return false;
                     }
+                    trx.Commit();
                 }
 
                 return true;

@@ -259,22 +259,22 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         }
 
         /// <summary>
-        /// This runs the same query text as GetPartialInfoCageMovementByCageMovementId, but binds a
-        /// different parameter set.
+        /// Reads the close-cage detail rows of the cage session for the operation type and the
+        /// quadrature gains and losses.
         /// </summary>
         public bool GetCloseCageDetail(long CageMovementId, long CageSessionId, string IsoCode, string DefaultIsoCode, CageOperationType CageOperationType, SqlTransaction Trx, out DataTable Table)
         {
             Table = new DataTable();
             try
             {
-                using (SqlCommand _sql_cmd = new SqlCommand(Queries.GetSqlGetPartialInfoCageMovementByCageMovementId(), Trx.Connection, Trx))
+                using (SqlCommand _sql_cmd = new SqlCommand(Queries.GetSqlGetCloseCageDetail(CageOperationType), Trx.Connection, Trx))
                 {
                     _sql_cmd.Parameters.Add("@pIsoCode", SqlDbType.NVarChar).Value = IsoCode;
-                    _sql_cmd.Parameters.Add("@pDefaultIsoCode", SqlDbType.BigInt).Value = DefaultIsoCode;
-                    _sql_cmd.Parameters.Add("@pOperationType", SqlDbType.NVarChar).Value = CageOperationType;
-                    _sql_cmd.Parameters.Add("@pCageOperationTypeGainQuadrature", SqlDbType.BigInt).Value = CageOperationType.GainQuadrature;
-                    _sql_cmd.Parameters.Add("@pCageOperationTypeLostQuadrature", SqlDbType.NVarChar).Value = CageOperationType.LostQuadrature;
-                    _sql_cmd.Parameters.Add("@pCageMovementId", SqlDbType.NVarChar).Value = CageMovementId;
+                    _sql_cmd.Parameters.Add("@pDefaultIsoCode", SqlDbType.NVarChar).Value = DefaultIsoCode;
+                    _sql_cmd.Parameters.Add("@pOperationType", SqlDbType.Int).Value = CageOperationType;
+                    _sql_cmd.Parameters.Add("@pCageOperationTypeGainQuadrature", SqlDbType.Int).Value = CageOperationType.GainQuadrature;
+                    _sql_cmd.Parameters.Add("@pCageOperationTypeLostQuadrature", SqlDbType.Int).Value = CageOperationType.LostQuadrature;
+                    _sql_cmd.Parameters.Add("@pCageMovementId", SqlDbType.BigInt).Value = CageMovementId;
                     _sql_cmd.Parameters.Add("@CageSessionId", SqlDbType.BigInt).Value = CageSessionId;
 
                     using (SqlDataAdapter _sql_adapter = new SqlDataAdapter(_sql_cmd))
@@ -493,8 +493,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     {
                         _sql_cmd.Parameters.Add("@pMcCollectionId", SqlDbType.BigInt).Value = MoneyCollectionId;
                     }
-                    // Only the Sent status stamps the last-modifying user and time.
-                    if (Status == CageStatus.Sent)
+                    // Only cancellation stamps the cancelling user and time.
+                    if (Status == CageStatus.Canceled)
                     {
                         _sql_cmd.Parameters.Add("@pCageIdLastModification", SqlDbType.Int).Value = CommonCashierInformation.UserId;
                         _sql_cmd.Parameters.Add("@pDatetimeLastModification", SqlDbType.DateTime).Value = WGDB.Now;

@@ -15,7 +15,7 @@ using Stubs;
 
 namespace WELVOLIA.Cage
 {
-  public enum CageControlOperationType { OpenCashierDialog = 1, MoneyCollection = 102, MoneyCollectionWithChipsChange = 118 }
+  public enum CageControlOperationType { OpenCashierDialog = 300, MoneyCollection = 301, MoneyCollectionWithChipsChange = 302 }
 
   public enum DataType { TITO = 0, BILL = 1, COIN = 2 }
 

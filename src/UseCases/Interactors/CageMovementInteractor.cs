@@ -974,12 +974,10 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     _isoCode = DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyCode], false).ToString();
                     _cageCurrencyType = (CageCurrencyType)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyType], false);
 
-                    // The denomination and Total columns are unboxed as Int32, so they must hold
-                    // boxed Int32 values. Any other stored type throws, which is caught below and
-                    // returns false.
-                    if ((Int32)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyDenomination], false) == -200)
+                    // The denomination and Total columns hold decimals (an empty value reads as 0).
+                    if (Convert.ToDecimal(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyDenomination], false)) == -200)
                     {
-                        if ((Decimal)(Int32)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false) == 0)
+                        if (Convert.ToDecimal(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false)) == 0)
                         {
                             IsBalanceWithoutTicketsOrChips = true;
                         }
@@ -988,7 +986,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
 
                     // A row is posted only when its total is positive, and only if it is not a
                     // chip type or its denomination is not -100.
-                    if ((Decimal)(Int32)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false) > 0 &&
+                    if (Convert.ToDecimal(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false)) > 0 &&
                         (_cageCurrencyType != CageCurrencyType.ChipsRedimible && _cageCurrencyType != CageCurrencyType.ChipsNoRedimible && _cageCurrencyType != CageCurrencyType.ChipsColor
                          || (Decimal)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyDenomination], false) != -100))
                     {
@@ -1123,7 +1121,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                             // Only update cage meters for total, remaining = 0
                             if ((CageConceptId)_dr["CONCEPT_ID"] == CageConceptId.ChipsSaleTotalRemainingAmount)
                             {
-                                if ((Currency)_dr["CONCEPT_AMOUNT"] != (Currency)0)
+                                if ((Currency)(Decimal)_dr["CONCEPT_AMOUNT"] != (Currency)0)
                                 {
                                     _amount_to_update = (Decimal)_dr["CONCEPT_AMOUNT"];
 
@@ -1217,7 +1215,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     // Only update cage meters for total, remaining = 0
                     if ((CageConceptId)_dr["CONCEPT_ID"] == CageConceptId.ChipsSaleTotalRemainingAmount)
                     {
-                        if ((Currency)_dr["CONCEPT_AMOUNT"] == (Currency)0)
+                        if ((Currency)(Decimal)_dr["CONCEPT_AMOUNT"] == (Currency)0)
                         {
                             continue;
                         }

@@ -34,7 +34,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Mappers
       {
         moneyCollection = new TYPE_NEW_COLLECTION
         {
-          user_id = (int)GetValue<long>(reader, null, 8),
+          user_id = GetValue<int>(reader, null, 11),
           user_insertion_id = GetValue<int>(reader, null, 14),
           stacker_id = GetValue<long>(reader, null, 13),
           floor_id = GetValue<string>(reader, null, 23),

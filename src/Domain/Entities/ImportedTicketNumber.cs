@@ -13,8 +13,8 @@ namespace Bralavia.Business.Cage.Domain.Entities
     public Decimal Amount;
     public WELVOLIA.Common.TITO_TICKET_TYPE TicketType;
     /// <summary>
-    /// Ticket_Collected is -1 when not expected, 0 when not collected and 1 when collected,
-    /// matching the TICKET_COLLECTED column.
+    /// Ticket_Collected is -1 when not read from the database; otherwise the TICKET_COLLECTED
+    /// column: the id of the money collection that collected the ticket, 0 when not collected.
     /// </summary>
     public Int64 Ticket_Collected = -1;
 

@@ -3169,7 +3169,13 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
         #endregion
         public Boolean ValidateTickets(List<ImportedTicketNumber> TicketsList)
         {
-            return true;
+            List<Int64> _dup_tickets = new List<Int64>();
+            ValidatedTickets _validated_tickets = null;
+
+            using (DB_TRX _db_trx = new DB_TRX())
+            {
+                return DataAccessManager.TicketsRepository.ValidateTickets(ref TicketsList, ref _dup_tickets, ref _validated_tickets, _db_trx.SqlTransaction);
+            }
         }
 
         public Boolean LoadSoftCount(SqlTransaction Trx, ref ImportedSoftCounts SoftCountData)

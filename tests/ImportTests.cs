@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Bralavia.Business.Cage.Domain.Entities;
+using Bralavia.Business.Cage.UseCases.Interactors;
+using Bralavia.Business.Cage.UseCases.Interfaces;
+using Bralavia.Constants.Legacy;
+using Bralavia.Constants.Legacy.FileCollection;
+using WELVOLIA.Common.TITO;
+using Xunit;
+
+namespace Bralavia.Business.Cage.Tests
+{
+  /// <summary>Job 38: importing the currency and ticket files of a soft count.</summary>
+  public class ImportTests : CageTest
+  {
+    private static string DataFile(string Name)
+    {
+      return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", Name);
+    }
+
+    [Fact]
+    public void ImportsCurrencyAndTicketFilesThroughConfiguredImporter()
+    {
+      GeneralParam("RegionalOptions", "CurrencyISOCode", "MXN");
+      GeneralParam("SoftCount", "Import.Format", "1");
+      GeneralParam("SoftCount", "Format001.Type", ((int)Bralavia.Constants.Legacy.ImportInfo.SoftCountImportType.Cummins).ToString());
+      GeneralParam("SoftCount", "Format001.Identifier", ((int)ImportId.TerminalName).ToString());
+      GeneralParam("SoftCount", "Format001.Denominations", "20;50;100");
+      GeneralParam("SoftCount", "Format001.DualCurrencyDenominations", "1;5;10");
+      Server.Register("AS TICKETNUMBER", Stubs.SqlServerStandIn.Table(new[] { "TICKETNUMBER", "ID", "CURRENCY", "AMOUNT" },
+        new object[] { 123456L, 7001L, "MXN", 25m }, new object[] { 654321L, 7002L, "MXN", 10m }));
+      Server.Register("from tickets where ti_validation_number in", Table(new[] { "NUMBER" }, new object[] { 123456L }, new object[] { 654321L }));
+
+      Domain.Entities.ImportInfo _info = new Domain.Entities.ImportInfo
+      {
+        File1 = DataFile("currency.csv"), File2 = DataFile("tickets.csv"), Currency = "MXN", PartialType = PartialCollectionType.FullCollection,
+      };
+      IDataAccessManager _data_access = ((SoftCountInteractor)Control.SoftCountInteractor).DataAccessManager;
+      List<IImported> _received = new List<IImported>();
+      ManualResetEvent _done = new ManualResetEvent(false);
+
+      ImportManager _manager = new ImportManager(_info, _data_access, false);
+      _manager.ImportedReceivedEvent += _imported =>
+      {
+        lock (_received) { _received.Add(_imported); }
+        if (_imported is ImportedSoftCounts) _done.Set();
+      };
+      _manager.StartImporting();
+      Assert.True(_done.WaitOne(30000));
+      _manager.StopImporting();
+
+      List<SoftCountDefinitions.ImportEvent> _events = _received.OfType<ImportedEvent>().Select(_e => _e.ImportEvent).ToList();
+      Assert.Equal(new[] { SoftCountDefinitions.ImportEvent.ReadingCurrencyFile, SoftCountDefinitions.ImportEvent.FileReadSuccess,
+                           SoftCountDefinitions.ImportEvent.ReadingTicketFile, SoftCountDefinitions.ImportEvent.FileTicketReadSuccess,
+                           SoftCountDefinitions.ImportEvent.ReadingFileCurrency, SoftCountDefinitions.ImportEvent.CurrencyImported,
+                           SoftCountDefinitions.ImportEvent.ReadingFileTickets, SoftCountDefinitions.ImportEvent.TicketsImported }, _events.ToArray());
+
+      // EGM-7 holds 25 in the 20 column, which is no whole number of bills; the repeated ticket is flagged.
+      List<ImportedError> _errors = _received.OfType<ImportedError>().ToList();
+      Assert.Contains(_errors, _e => _e.Line == 3 && _e.Error == "STR_SOFT_COUNT_CURRENCY_PARSER_ERROR");
+      Assert.Contains(_errors, _e => _e.Line == 3 && _e.Error == "STR_SOFT_COUNT_TICKET_VALIDATION_WARNING");
+
+      ImportedSoftCounts _soft_counts = _received.OfType<ImportedSoftCounts>().Single();
+      Assert.Equal(new[] { "EGM-5", "EGM-6" }, _soft_counts.GetSoftCountIds().OrderBy(_id => _id));
+      Assert.Equal(790m, _soft_counts.m_total_bills);
+      SoftCount _egm5;
+      _soft_counts.GetSoftCount("EGM-5", out _egm5);
+      Assert.Equal(new long[] { 10, 3, 3 }, _egm5.m_bills_list.Select(_b => _b.Count));
+      Assert.Equal(123456, _egm5.m_tickets_list.Single().Number);
+      Assert.Equal(ImportId.TerminalName, _egm5.m_soft_sount_machine_id_type);
+      Assert.Equal("currency.csv", _soft_counts.m_file1_name);
+      Assert.Equal(File.ReadAllBytes(DataFile("tickets.csv")), _soft_counts.m_file2_binary);
+      Assert.Contains("123456", Sent("AS TICKETNUMBER").Text);
+    }
+
+    [Fact]
+    public void ReportsConfigurationErrorWithoutReadingFiles()
+    {
+      GeneralParam("SoftCount", "Import.Format", "1");
+      GeneralParam("SoftCount", "Format001.Type", ((int)Bralavia.Constants.Legacy.ImportInfo.SoftCountImportType.Cummins).ToString());
+      GeneralParam("SoftCount", "Format001.Denominations", "20;fifty");
+
+      List<IImported> _received = new List<IImported>();
+      ManualResetEvent _done = new ManualResetEvent(false);
+      ImportManager _manager = new ImportManager(new Domain.Entities.ImportInfo { File1 = DataFile("currency.csv") },
+                                                 ((SoftCountInteractor)Control.SoftCountInteractor).DataAccessManager, false);
+      _manager.ImportedReceivedEvent += _imported =>
+      {
+        lock (_received) { _received.Add(_imported); }
+        if (_imported is ImportedSoftCounts) _done.Set();
+      };
+      _manager.StartImporting();
+      Assert.True(_done.WaitOne(30000));
+
+      Assert.Equal("STR_SOFT_COUNT_CONFIGURATION_VALIDATION_ERROR", _received.OfType<ImportedError>().First().Error);
+      Assert.DoesNotContain(_received.OfType<ImportedEvent>(), _e => _e.ImportEvent == SoftCountDefinitions.ImportEvent.FileReadSuccess);
+      Assert.Empty(_received.OfType<ImportedSoftCounts>().Single().GetSoftCountIds());
+    }
+  }
+}

@@ -91,6 +91,7 @@ namespace Bralavia.Business.Cage.Tests
       DataTable _table = Table(_columns, Rows);
       _table.Columns.Add("FLOOR_ID", typeof(string));
       _table.Columns.Add("BASE_NAME", typeof(string));
+      _table.Columns.Add("TE_ISO_CODE", typeof(string));
       _table.Columns.Add("CHECKED", typeof(bool));
       _table.Columns.Add("INSERTION", typeof(DateTime));
       _table.Columns.Add("EXTRACTION", typeof(DateTime));
@@ -112,8 +113,11 @@ namespace Bralavia.Business.Cage.Tests
       return _table;
     }
 
-    [Fact]
-    public void MergesSoftCountFileWithMoneyCollections()
+    /// <summary>
+    /// A stored soft count 77 with stackers 77 and 99, merged through GetSoftCountCollections with
+    /// collection 31 (stacker 77) and collection 32 (stacker 88).
+    /// </summary>
+    private DataTable Merge(out Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts, out List<long> _central, out ImportId _machine_id_type, out string _merged_field)
     {
       Bralavia.Business.Cage.UseCases.Interfaces.IDataAccessManager _data_access = ((Bralavia.Business.Cage.UseCases.Interactors.SoftCountInteractor)Control.SoftCountInteractor).DataAccessManager;
       Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _file = new Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts(_data_access);
@@ -133,17 +137,31 @@ namespace Bralavia.Business.Cage.Tests
         new object[] { "night count", new DateTime(2026, 12, 3), 7, null, null, 400m, 0m, null, null, (int)SoftCountStatus.Pending, new DateTime(2026, 12, 3), null,
                        _file.SerializationSoftCount(_file.m_soft_count), _file.Serialize(new List<long>()), _file.Serialize(new List<string>()),
                        null, null, null, null, null, null, null, "MXN" }));
-      Server.Register("MC_STACKER_ID AS STACKER_ID", MoneyCollections(
+      DataTable _collections = MoneyCollections(
         new object[] { 31L, 77L, 5, (int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED, 0m, 0 },
-        new object[] { 32L, 88L, 6, (int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED, 0m, 0 }));
+        new object[] { 32L, 88L, 6, (int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED, 0m, 0 });
+      _collections.Rows[0]["EXPECTED_BILLS"] = 300m;
+      Server.Register("MC_STACKER_ID AS STACKER_ID", _collections);
 
-      ImportId _machine_id_type = ImportId.SOFT_COUNT_ID_NAME;
-      string _merged_field = null;
-      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts = new Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts(_data_access, 77L);
+      _machine_id_type = ImportId.SOFT_COUNT_ID_NAME;
+      _merged_field = null;
+      _soft_counts = new Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts(_data_access, 77L);
       DataTable _merged = null;
-      List<long> _central = new List<long>();
+      _central = new List<long>();
       Assert.True(Control.SoftCountInteractor.GetSoftCountCollections(PartialCollectionType.NONE, SoftCountDefinitions.COLLECTION_MODE.TOTAL, ref _machine_id_type,
                                                                       ref _merged_field, 77, ref _soft_counts, ref _merged, ref _central, false));
+
+      return _merged;
+    }
+
+    [Fact]
+    public void MergesSoftCountFileWithMoneyCollections()
+    {
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
 
       Assert.Equal(ImportId.SOFT_COUNT_ID_USE_EXPECTED_STACKER, _machine_id_type);
       Assert.Equal("STACKER_ID", _merged_field);
@@ -157,6 +175,80 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal((int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED_NO_COLLECTOR, _file_only["NON_IMPORT"]);
       Assert.Equal("4", _file_only["COLOR_ORDER"]);
       Assert.Equal(new[] { 31L, 32L, 0L }, _merged.Rows.Cast<DataRow>().Select(_r => Convert.ToInt64(_r["COLLECTION_ID"])));
+    }
+  
+    [Fact]
+    public void CollectsMergedSoftCount()
+    {
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
+
+      GeneralParam("RegionalOptions", "CurrencyISOCode", "MXN");
+      Server.RegisterRows("SET   SC_TYPE = @pType", 1);
+      Server.Register("UPDATE SEQUENCES", Table(new[] { "SEQ_NEXT_VALUE" }, new object[] { 9L }));
+      Server.Register("ISNULL( CGM_STATUS, -1)", Table(new[] { "MC_COLLECTION_ID", "CGM_MOVEMENT_ID", "MC_CASHIER_SESSION_ID", "MC_TERMINAL_ID", "CGM_STATUS", "NEW_STATUS" },
+        new object[] { 31L, 900L, 42L, 5, (int)Bralavia.Enums.CAGE_MOVEMENT_STATUS.PENDING, -1 }));
+      Server.RegisterRows("IF (EXISTS( SELECT 1 FROM CAGE_MOVEMENTS", 1);
+      DataTable _money_collections = Table(new[] { "MC_COLLECTION_ID", "MC_USER_ID", "MC_COLLECTION_DATETIME", "MC_STATUS", "MC_CASHIER_SESSION_ID", "MC_COLLECTED_BILL_AMOUNT",
+                                              "MC_COLLECTED_BILL_COUNT", "MC_COLLECTED_TICKET_AMOUNT", "MC_COLLECTED_TICKET_COUNT", "NEW_STATUS", "MC_PARTIAL_TYPE", "MC_WORKING_DAY" },
+        new object[] { 31L, 0, new DateTime(2026, 12, 3), (int)TITO_MONEY_COLLECTION_STATUS.OPEN, 42L, 0m, 0, 0m, 0, 0, 0, 0 });
+      foreach (string _name in new[] { "RE_TICKET", "PROMO_RE_TICKET", "PROMO_NR_TICKET" })
+      {
+        _money_collections.Columns.Add("MC_COLLECTED_" + _name + "_AMOUNT", typeof(decimal)).DefaultValue = 0m;
+        _money_collections.Columns.Add("MC_COLLECTED_" + _name + "_COUNT", typeof(int)).DefaultValue = 0;
+      }
+      foreach (DataColumn _column in _money_collections.Columns) if (_money_collections.Rows[0].IsNull(_column)) _money_collections.Rows[0][_column] = _column.DefaultValue;
+      Server.Register("0 AS NEW_STATUS", _money_collections);
+      Server.RegisterRows("SET   MC_USER_ID = @pUserId", 1);
+      DataTable _expected = Table(new[] { "TYPE", "DENOMINATION", "DENOMINATION_NUMERIC", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID", "STACKER_ID" },
+        new object[] { (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, "100", 100m, 3, 300m, 31L, 77 });
+      foreach (string _name in new[] { "TICKET_NUMBER", "TICKET_COLLECTED", "TICKET_ID", "CAGE_MOVEMENT_ID" }) _expected.Columns.Add(_name, typeof(long));
+      foreach (string _name in new[] { "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "COLLECTED_BILLS_DENOMINATION_QUANTITY", "COLLECTED_BILLS_TOTAL_AMOUNT" }) _expected.Columns.Add(_name, typeof(int));
+      _expected.Columns.Add("TICKET_AMOUNT", typeof(decimal));
+      Server.Register("INTO   #TEMP_COLLECTION", _expected);
+      Server.Register("FROM CAGE_SESSIONS WHERE CGS_CAGE_SESSION_ID", Table(new[] { "CGS_VAULT_ID" }, new object[] { 4 }));
+      Server.Register("AS AMOUNT_TO_DEPOSIT", Table(new[] { "SESSION_ID", "TERMINAL_ID", "USER_TYPE", "COLLECTION_ID", "AMOUNT_TO_DEPOSIT", "COLLECTED_BILL_AMOUNT", "COLLECTED_TICKET_AMOUNT" },
+        new object[] { 42L, 5, (short)Bralavia.Enums.GU_USER_TYPE.USER, 31L, 0m, 0m, 0m }));
+      Server.Register("SELECT TE_NAME FROM TERMINALS", Table(new[] { "TE_NAME" }, new object[] { "EGM-5" }));
+      Server.Register("FROM MOBILE_BANKS", Table(new[] { "MB_ACCOUNT_ID", "MB_HOLDER_NAME", "MB_TERMINAL_ID" }, new object[] { 600L, "Acceptor", 5L }));
+      Server.Register("INNER JOIN GUI_USERS ON GU_USER_ID = CS_USER_ID", Table(new[] { "CS_USER_ID", "GU_USERNAME", "CS_CASHIER_ID", "CT_NAME", "CS_BALANCE" },
+        new object[] { 7, "jdoe", 3, "CASHIER-3", 0m }));
+      Server.Register("INSERT INTO MB_MOVEMENTS", Table(new[] { "MBM_MOVEMENT_ID" }, new object[] { 800L }));
+      Server.RegisterRows("INSERT INTO CASHIER_MOVEMENTS", 1);
+      Server.Register("CageUpdateMeter", Table(new[] { "METER", "SESSION_METER" }, new object[] { 300m, 300m }));
+      Server.Register("FROM CASHIER_TERMINALS WHERE CT_NAME", Table(new[] { "CT_CASHIER_ID" }, new object[] { 3 }));
+      Server.RegisterRows("UPDATE CASHIER_SESSIONS SET CS_STATUS", 1);
+
+      DataTable _ticket_errors, _discarded;
+      using (DB_TRX _db_trx = new DB_TRX())
+      {
+        Assert.True(Control.SoftCountInteractor.CollectSoftCounts(ref _merged, ref _soft_counts, new List<long> { 31 }, 7, "jdoe", 12, out _ticket_errors, _db_trx,
+                                                                  PartialCollectionType.NONE, PartialCollectionType.NONE, 0, 0, _machine_id_type, _merged_field,
+                                                                  SoftCountDefinitions.COLLECTION_MODE.TOTAL, out _discarded, new DateTime(2026, 12, 3), false));
+        _db_trx.Commit();
+      }
+
+      Assert.Equal(0, _ticket_errors.Rows.Count);
+      Assert.Equal(SoftCountStatus.COLLECTED, _soft_counts.m_status);
+      Assert.Equal(31, _soft_counts.m_soft_count["77"].m_target_collection_id);
+      Stubs.SqlRequest _stored = Sent("SET   SC_TYPE = @pType");
+      Assert.Equal((int)SoftCountStatus.Collected, _stored["@pStatus"]);
+      Assert.Equal(12L, _stored["@pCageSession"]);
+      Assert.Equal((long)CageStatus.Sended, Sent("IF (EXISTS( SELECT 1 FROM CAGE_MOVEMENTS")["@pStatus"]);
+      Stubs.SqlRequest _collection = Sent("SET   MC_USER_ID = @pUserId");
+      Assert.Equal(300m, _collection["@pBillAmount"]);
+      Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.CLEARED, _collection["@pNewStatus"]);
+      Stubs.SqlRequest _detail = Server.RequestsWith("FROM MONEY_COLLECTION_DETAILS WHERE MCD_COLLECTION_ID = @pMoneyCollectionId AND MCD_FACE_VALUE").Single();
+      Assert.Equal(100m, _detail["@pFaceValue"]);
+      Assert.Equal(3, _detail["@pCollected"]);
+      Stubs.SqlRequest _stock = Sent("FROM   CAGE_STOCK");
+      Assert.Equal(3m, _stock["@pQuantity"]);
+      Assert.Equal(4, _stock["@pVaultId"]);
+      Assert.All(Server.RequestsWith("CageUpdateMeter"), _meter => Assert.Equal(300m, _meter["@pValueIn"]));
+      Assert.Equal(42L, Sent("UPDATE CASHIER_SESSIONS SET CS_STATUS")["@pSessionId"]);
     }
   }
 }

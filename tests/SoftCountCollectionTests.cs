@@ -145,7 +145,7 @@ namespace Bralavia.Business.Cage.Tests
 
       _machine_id_type = ImportId.SOFT_COUNT_ID_NAME;
       _merged_field = null;
-      _soft_counts = new Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts(_data_access, 77L);
+      _soft_counts = new Bralavia.Business.Cage.Domain.Entities.SoftCountData(null, 77L, _data_access).SoftCountObject;
       DataTable _merged = null;
       _central = new List<long>();
       Assert.True(Control.SoftCountInteractor.GetSoftCountCollections(PartialCollectionType.NONE, SoftCountDefinitions.COLLECTION_MODE.TOTAL, ref _machine_id_type,
@@ -177,6 +177,18 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(new[] { 31L, 32L, 0L }, _merged.Rows.Cast<DataRow>().Select(_r => Convert.ToInt64(_r["COLLECTION_ID"])));
     }
   
+    /// <summary>Collection 31 expects three 100 bills; the cage session 12 belongs to vault 4.</summary>
+    private void RegisterExpectedBills()
+    {
+      DataTable _expected = Table(new[] { "TYPE", "DENOMINATION", "DENOMINATION_NUMERIC", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID", "STACKER_ID" },
+        new object[] { (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, "100", 100m, 3, 300m, 31L, 77 });
+      foreach (string _name in new[] { "TICKET_NUMBER", "TICKET_COLLECTED", "TICKET_ID", "CAGE_MOVEMENT_ID" }) _expected.Columns.Add(_name, typeof(long));
+      foreach (string _name in new[] { "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "COLLECTED_BILLS_DENOMINATION_QUANTITY", "COLLECTED_BILLS_TOTAL_AMOUNT" }) _expected.Columns.Add(_name, typeof(int));
+      _expected.Columns.Add("TICKET_AMOUNT", typeof(decimal));
+      Server.Register("INTO   #TEMP_COLLECTION", _expected);
+      Server.Register("FROM CAGE_SESSIONS WHERE CGS_CAGE_SESSION_ID", Table(new[] { "CGS_VAULT_ID" }, new object[] { 4 }));
+    }
+
     [Fact]
     public void CollectsMergedSoftCount()
     {
@@ -203,13 +215,7 @@ namespace Bralavia.Business.Cage.Tests
       foreach (DataColumn _column in _money_collections.Columns) if (_money_collections.Rows[0].IsNull(_column)) _money_collections.Rows[0][_column] = _column.DefaultValue;
       Server.Register("0 AS NEW_STATUS", _money_collections);
       Server.RegisterRows("SET   MC_USER_ID = @pUserId", 1);
-      DataTable _expected = Table(new[] { "TYPE", "DENOMINATION", "DENOMINATION_NUMERIC", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID", "STACKER_ID" },
-        new object[] { (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, "100", 100m, 3, 300m, 31L, 77 });
-      foreach (string _name in new[] { "TICKET_NUMBER", "TICKET_COLLECTED", "TICKET_ID", "CAGE_MOVEMENT_ID" }) _expected.Columns.Add(_name, typeof(long));
-      foreach (string _name in new[] { "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "COLLECTED_BILLS_DENOMINATION_QUANTITY", "COLLECTED_BILLS_TOTAL_AMOUNT" }) _expected.Columns.Add(_name, typeof(int));
-      _expected.Columns.Add("TICKET_AMOUNT", typeof(decimal));
-      Server.Register("INTO   #TEMP_COLLECTION", _expected);
-      Server.Register("FROM CAGE_SESSIONS WHERE CGS_CAGE_SESSION_ID", Table(new[] { "CGS_VAULT_ID" }, new object[] { 4 }));
+      RegisterExpectedBills();
       Server.Register("AS AMOUNT_TO_DEPOSIT", Table(new[] { "SESSION_ID", "TERMINAL_ID", "USER_TYPE", "COLLECTION_ID", "AMOUNT_TO_DEPOSIT", "COLLECTED_BILL_AMOUNT", "COLLECTED_TICKET_AMOUNT" },
         new object[] { 42L, 5, (short)Bralavia.Enums.GU_USER_TYPE.USER, 31L, 0m, 0m, 0m }));
       Server.Register("SELECT TE_NAME FROM TERMINALS", Table(new[] { "TE_NAME" }, new object[] { "EGM-5" }));
@@ -249,6 +255,43 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(4, _stock["@pVaultId"]);
       Assert.All(Server.RequestsWith("CageUpdateMeter"), _meter => Assert.Equal(300m, _meter["@pValueIn"]));
       Assert.Equal(42L, Sent("UPDATE CASHIER_SESSIONS SET CS_STATUS")["@pSessionId"]);
+    }
+  
+    [Fact]
+    public void ComparesMergedCollectionWithItsDetail()
+    {
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
+      RegisterExpectedBills();
+      _soft_counts.m_soft_count["77"].m_target_collection_id = 31;
+
+      Dictionary<long, CageStatus> _status;
+      Assert.True(Control.SoftCountInteractor.GetCollectedSoftCountWithStatus(new List<long> { 31 }, _machine_id_type, _merged_field, ref _merged, _soft_counts,
+                                                                              SoftCountDefinitions.COLLECTION_MODE.TOTAL, SoftCountStatus.Pending, false, out _status));
+      Assert.Equal(CageStatus.Sended, _status[31]);
+
+      DataTable _detail = null;
+      Bralavia.Business.Cage.Domain.Entities.SOFT_COUNT_DATA_DETAIL _entry = new Bralavia.Business.Cage.Domain.Entities.SOFT_COUNT_DATA_DETAIL { CollectionId = 31, StackerId = 77, ImportIndex = 0 };
+      Assert.True(Control.SoftCountInteractor.GetSoftCountCollectionsDetail(_entry, false, _machine_id_type, _soft_counts, ref _detail, SoftCountStatus.Pending,
+                                                                            SoftCountDefinitions.COLLECTION_MODE.TOTAL, false));
+      DataRow _bills = _detail.Select("DENOMINATION_NUMERIC = 100").Single();
+      Assert.Equal(3, Convert.ToInt32(_bills["EXPECTED_BILLS_DENOMINATION_QUANTITY"]));
+      Assert.Equal(3, Convert.ToInt32(_bills["COLLECTED_BILLS_DENOMINATION_QUANTITY"]));
+
+      DataTable _details, _stock;
+      Assert.True(((Bralavia.Business.Cage.UseCases.Interactors.SoftCountInteractor)Control.SoftCountInteractor).GetAllCollectionDetails(new List<long> { 31 }, _machine_id_type,
+        _soft_counts, ref _merged, out _details, out _stock, SoftCountStatus.Pending, SoftCountDefinitions.COLLECTION_MODE.TOTAL, false, 12));
+      Assert.Equal(3m, _stock.Select("DENOMINATION = 100").Single()["QUANTITY"]);
+      Assert.Equal(4, _stock.Rows[0]["VAULT_ID"]);
+
+      // A collected total that differs from the expected one closes the movement with differences.
+      _merged.Select("COLLECTION_ID = 31").Single()["COLLECTED_BILLS"] = 200m;
+      Assert.True(Control.SoftCountInteractor.GetCollectedSoftCountWithStatus(new List<long> { 31 }, _machine_id_type, _merged_field, ref _merged, _soft_counts,
+                                                                              SoftCountDefinitions.COLLECTION_MODE.TOTAL, SoftCountStatus.Pending, false, out _status));
+      Assert.Equal(CageStatus.SendedClosedDifferences, _status[31]);
     }
   }
 }

@@ -27,7 +27,7 @@ namespace Bralavia.Constants.Legacy
     public enum TicketCollectedStatus { Pending_validate = 0, Pending_download = 1 }
   }
 
-  public enum MoneyCollectionsStatus { Open = 0, ClosedBalanced = 3 }
+  public enum MoneyCollectionsStatus { ClosedBalanced = 3 }
 
   public enum SoftCountImportFormat { Default = 1, CD8 = 8, CD11 = 11 }
 

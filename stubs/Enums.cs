@@ -12,7 +12,6 @@ namespace Bralavia.Enums
   {
     Bill = 0,
     Bills = Bill,
-    Coin = 1,
     Tip = 2,
     R = 3,
     ChipsColor = 1003,
@@ -42,16 +41,16 @@ namespace Bralavia.Enums
 
   public enum ChipType { RE_GAMBLING = 1001, NO_REDEEMABLE = 1002, RE_CHIPS_COLOR = 1003 }
 
-  public enum CurrencyExchangeType { CURRENCY = 0, CARD = 1, CHECK = 2, CASINO_CHIP_RE = 1001, CASINO_CHIP_NRE = 1002, CASINO_CHIP_COLOR = 1003 }
+  public enum CurrencyExchangeType { CASINO_CHIP_RE = 1001, CASINO_CHIP_NRE = 1002, CASINO_CHIP_COLOR = 1003 }
 
-  public enum GU_USER_TYPE { NOT_ASSIGNED = -1, USER = 0, SYS_ACCEPTOR = 1, SYS_PROMOBOX = 2, SYS_TITO = 3 }
+  public enum GU_USER_TYPE { NOT_ASSIGNED = -1, USER = 0, SYS_PROMOBOX = 2, SYS_TITO = 3 }
 
   public enum MB_USER_TYPE { ANY = 0, SYS_ACCEPTOR = 1, SYS_PROMOBOX = 2 }
 
-  public enum TerminalProtocolType { UNKNOWN = 0 }
+  public enum TerminalProtocolType { }
 }
 
 namespace Bralavia.Enums.TerminalConfiguration.Entities
 {
-  public enum CollectionType { UNKNOWN = 0 }
+  public enum CollectionType { }
 }

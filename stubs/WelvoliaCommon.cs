@@ -17,9 +17,9 @@ namespace WELVOLIA.Cage
 {
   public enum CageControlOperationType { OpenCashierDialog = 300, MoneyCollection = 301, MoneyCollectionWithChipsChange = 302 }
 
-  public enum DataType { TITO = 0, BILL = 1, COIN = 2 }
+  public enum DataType { TITO = 0 }
 
-  public enum TITOCollectonFilterMode { CollectAllTickets = 0, NoCollectAnyTickets = 1 }
+  public enum TITOCollectonFilterMode { NoCollectAnyTickets = 1 }
 }
 
 namespace WELVOLIA.Common.Utilities.Extensions { internal static class NamespaceHolder { } }
@@ -205,7 +205,7 @@ namespace WELVOLIA.Common
     }
   }
 
-  public enum TerminalTypes { UNKNOWN = 0, SAS_HOST = 1, CASHIER = 2, GAMING_TABLE = 3 }
+  public enum TerminalTypes { UNKNOWN = 0 }
 
   public enum TITO_MONEY_COLLECTION_STATUS
   {
@@ -220,7 +220,7 @@ namespace WELVOLIA.Common
     CLEARED_WITH_DIFFERENCES = 8,
   }
 
-  public enum TITO_TICKET_STATUS { VALID = 0, CANCELED = 1, REDEEMED = 2 }
+  public enum TITO_TICKET_STATUS { }
 
   public enum TITO_TICKET_TYPE { CASHABLE = 0, PROMO_REDEEM = 1, PROMO_NONREDEEMABLE = 2 }
 
@@ -231,7 +231,7 @@ namespace WELVOLIA.Common
   public enum SequenceId { TicketsAuditGroupValue = 1 }
 
   /// <summary>Queue handed to the importer thread.</summary>
-  public class WaitableQueue : Queue<object>
+  public class WaitableQueue
   {
   }
 

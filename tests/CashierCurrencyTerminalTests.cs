@@ -89,10 +89,10 @@ namespace Bralavia.Business.Cage.Tests
       Server.Register("FROM   CURRENCY_EXCHANGE", Table(new[] { "CE_DESCRIPTION" }, new object[] { "Euro" }));
 
       Domain.Entities.CurrencyExchange _currency;
-      Assert.True(Control.CurrencyExchangeInteractor.GetCurrencyDescription("EUR", CurrencyExchangeType.CURRENCY, out _currency));
+      Assert.True(Control.CurrencyExchangeInteractor.GetCurrencyDescription("EUR", (CurrencyExchangeType)0, out _currency));
 
       Assert.Equal("Euro", _currency.Description);
-      SqlRequest_Has(Sent("FROM   CURRENCY_EXCHANGE"), "@pIsoCode", "EUR", "@pType", (int)CurrencyExchangeType.CURRENCY);
+      SqlRequest_Has(Sent("FROM   CURRENCY_EXCHANGE"), "@pIsoCode", "EUR", "@pType", (int)(CurrencyExchangeType)0);
     }
 
     [Fact]
@@ -150,16 +150,16 @@ namespace Bralavia.Business.Cage.Tests
     [Fact]
     public void ReadsTerminalTypeByCashierIdAndByFloorId()
     {
-      Server.Register("FROM   CASHIER_TERMINALS", Table(new[] { "TE_TERMINAL_TYPE" }, new object[] { (short)TerminalTypes.CASHIER })).When("@pCashierId", 5L);
-      Server.Register("FROM   TERMINALS", Table(new[] { "TE_TERMINAL_TYPE" }, new object[] { (short)TerminalTypes.SAS_HOST })).When("@pFloorId", 1234L);
+      Server.Register("FROM   CASHIER_TERMINALS", Table(new[] { "TE_TERMINAL_TYPE" }, new object[] { (short)2 })).When("@pCashierId", 5L);
+      Server.Register("FROM   TERMINALS", Table(new[] { "TE_TERMINAL_TYPE" }, new object[] { (short)1 })).When("@pFloorId", 1234L);
 
       TerminalTypes _by_cashier, _by_floor, _unknown;
       Assert.True(Control.TerminalInteractor.GetTerminalTypeByCashierId(5, out _by_cashier));
       Assert.True(Control.TerminalInteractor.GetTerminalTypeByFloorId(1234, out _by_floor));
       Assert.False(Control.TerminalInteractor.GetTerminalTypeByCashierId(6, out _unknown));
 
-      Assert.Equal(TerminalTypes.CASHIER, _by_cashier);
-      Assert.Equal(TerminalTypes.SAS_HOST, _by_floor);
+      Assert.Equal((TerminalTypes)2, _by_cashier);
+      Assert.Equal((TerminalTypes)1, _by_floor);
       Assert.Equal(TerminalTypes.UNKNOWN, _unknown);
     }
 

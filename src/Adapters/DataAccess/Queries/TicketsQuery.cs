@@ -21,18 +21,11 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
 
         /// <summary>
         /// Marks one ticket as collected in @CollectedMoneyCollection and ties it to the cage
-        /// movement @pMovementId.
+        /// movement @pMovementId: the statement the stacker collection runs per ticket.
         /// </summary>
         public String UpdateCollectedTickets()
         {
-            StringBuilder _sb = new StringBuilder();
-
-            _sb.AppendLine("UPDATE   TICKETS                                                   ");
-            _sb.AppendLine("   SET   TI_COLLECTED_MONEY_COLLECTION = @CollectedMoneyCollection ");
-            _sb.AppendLine("       , TI_CAGE_MOVEMENT_ID = @pMovementId                        ");
-            _sb.AppendLine(" WHERE   TI_TICKET_ID = @pTicketId                                 ");
-
-            return _sb.ToString();
+            return new CageMovementQuery().InsertStackerCollectionDetails_2();
         }
 
         /// <summary>

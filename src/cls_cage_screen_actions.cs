@@ -16,8 +16,7 @@ namespace Bralavia.Business.Cage
     {
       get
       {
-        // Always false, whatever was assigned; the stored value is never read.
-        return false;
+        return m_is_feature_chips_enabled;
       }
       set
       {
@@ -28,8 +27,7 @@ namespace Bralavia.Business.Cage
     {
       get
       {
-        // Always true, whatever was assigned; the stored value is never read.
-        return true;
+        return m_print_enabled;
       }
       set
       {

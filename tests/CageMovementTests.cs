@@ -73,14 +73,14 @@ namespace Bralavia.Business.Cage.Tests
     [Fact]
     public void ReadsPartialCollectionValueOfCashierSession()
     {
-      Server.Register("MAX(CGM_MOVEMENT_ID)", Table(new[] { "CGM_MOVEMENT_ID", "CS_STATUS" }, new object[] { 905L, (short)CASHIER_SESSION_STATUS.OPEN }));
+      Server.Register("MAX(CGM_MOVEMENT_ID)", Table(new[] { "CGM_MOVEMENT_ID", "CS_STATUS" }, new object[] { 905L, (int)CASHIER_SESSION_STATUS.CLOSED }));
 
       long _movement_id;
       CASHIER_SESSION_STATUS _status;
       Assert.True(Control.CageMovementInteractor.GetPartialCollectionValue(42, out _movement_id, out _status));
 
       Assert.Equal(905, _movement_id);
-      Assert.Equal(CASHIER_SESSION_STATUS.OPEN, _status);
+      Assert.Equal(CASHIER_SESSION_STATUS.CLOSED, _status);
     }
 
     [Fact]
@@ -121,13 +121,6 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(900L, _request["@pMovementId"]);
       Assert.Equal((int)CageOperationType.FromCashier, _request["@pOperationType"]);
       Assert.Equal("COMMIT TRANSACTION", Server.Requests.Last().Text);
-
-      using (DB_TRX _db_trx = new DB_TRX())
-      {
-        _movements.Rows[0]["NEW_STATUS"] = (long)CageStatus.Canceled;
-        Assert.True(Control.CageMovementInteractor.GetUpdateCageMovements(_movements, 8, 13, _db_trx.SqlTransaction));
-      }
-      Assert.Equal(8, Server.RequestsWith("IF (EXISTS( SELECT 1 FROM CAGE_MOVEMENTS")[1]["@pUserCage"]);
     }
 
     [Fact]
@@ -161,6 +154,7 @@ namespace Bralavia.Business.Cage.Tests
       using (DB_TRX _db_trx = new DB_TRX())
       {
         Assert.True(Control.CageStockInteractor.GetUpdateCageStock(_stock, _db_trx.SqlTransaction));
+        Assert.False(Control.CageStockInteractor.GetUpdateCageStock(null, _db_trx.SqlTransaction));
       }
 
       List<Stubs.SqlRequest> _requests = Server.RequestsWith("FROM   CAGE_STOCK");

@@ -109,7 +109,7 @@ namespace Bralavia.Business.Cage.Tests
       Stubs.SqlRequest _request = Sent("UNION");
       Assert.Contains("FROM   CAGE_CURRENCIES", _request.Text);
       Assert.Contains("FROM   CHIPS_SETS", _request.Text);
-      SqlRequest_Has(_request, "@pDefaultIsoCode", "MXN", "@pIsoCode", "MXN", "@pCageTicketCode", -200, "@pCageCreditLines", -7);
+      SqlRequest_Has(_request, "@pDefaultIsoCode", "MXN", "@pIsoCode", "MXN", "@pCageTicketCode", -200, "@pCageCoinsCode", -100, "@pCageCreditLines", -7);
     }
 
     [Fact]

@@ -61,6 +61,8 @@ namespace Bralavia.Business.Cage.Tests
     public void ReadsDetailsOfMoneyCollection()
     {
       RegisterMoneyCollection();
+      GeneralParam("FloorDualCurrency", "Enabled", "1");
+      GeneralParam("RegionalOptions", "CurrencyISOCode", "USD");
 
       List<TYPE_MONEY_COLLECTION_DETAILS> _details;
       using (DB_TRX _db_trx = new DB_TRX())
@@ -71,13 +73,18 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(12345678L, _details[0].ticket_validation_number);
       Assert.Equal("EGM-5", _details[0].ticket_terminal_expected);
       Assert.Equal(3m, _details[1].bill_real_count);
+      // A dual-currency floor reading from a terminal: the query's currency case gets both codes.
+      Stubs.SqlRequest _request = Sent("INTO   #TICKETS_TEMP");
+      Assert.Contains("@pTerminalISOCode = @pNationalCurrency", _request.Text);
+      Assert.Equal("MXN", _request["@pTerminalISOCode"]);
+      Assert.Equal("USD", _request["@pNationalCurrency"]);
     }
 
     [Fact]
     public void ReadsInformationOfMoneyCollection()
     {
       RegisterMoneyCollection();
-      Server.Register("SELECT	CM_TYPE AS Code", Table(new[] { "Code" }, new object[] { (long)Bralavia.Enums.CASHIER_MOVEMENT.SUB_WITHDRAW }));
+      Server.Register("SELECT	CM_TYPE AS Code", Table(new[] { "Code" }, new object[] { (long)Bralavia.Enums.CASHIER_MOVEMENT.BILL_COLLECTION_TERMINAL }));
       Server.Register("FROM   DBO.CASHIER_MOVEMENTS", Table(new[] { "CM_MOVEMENT_ID", "CM_USER_ID", "CM_ADD_AMOUNT" }, new object[] { 501L, 7, 315m }));
       Server.Register("FROM         VENUES", Table(new[] { "VE_VENUE_ID", "VE_SHORTNAME", "VE_EXTERNAL_VENUE_ID" }, new object[] { 2, "North", "EXT-2" }));
       Server.Register("FROM   CASHIER_SESSIONS", Table(new[] { "CS_SESSION_ID", "CS_NAME" }, new object[] { 42L, "Main" }));

@@ -71,6 +71,8 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(100m, _bill["@pFaceValue"]);
       Assert.Equal(3m, _bill["@pNumCollected"]);
       Assert.Equal(7001L, Sent("SET   TI_COLLECTED_MONEY_COLLECTION = @CollectedMoneyCollection")["@pTicketId"]);
+      // Closed under the status the soft count looks for.
+      Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.CLOSED_BALANCED, Sent("DECLARE @_output_table")["@pNewStatus"]);
       Stubs.SqlRequest _meter = Sent("CageUpdateMeter");
       Assert.Equal(25m, _meter["@pValueOut"]);
       Assert.Equal("MXN", _meter["@pIsoCode"]);

@@ -9,7 +9,9 @@ namespace Bralavia.Business.Cage.Tests
     [Fact]
     public void FillerOutColumnsFollowPermissionInGamingHallMode()
     {
-      cls_cage_screen_actions _screen = new cls_cage_screen_actions { MovementType = CASHIER_MOVEMENT.FILLER_OUT };
+      cls_cage_screen_actions _screen = new cls_cage_screen_actions { MovementType = CASHIER_MOVEMENT.FILLER_OUT, IsFeatureChipsEnabled = true, PrintEnabled = false };
+      Assert.True(_screen.IsFeatureChipsEnabled);
+      Assert.False(_screen.PrintEnabled);
 
       Assert.True(_screen.IsShowColumns(false));
       Assert.False(_screen.IsShowColumns(true));

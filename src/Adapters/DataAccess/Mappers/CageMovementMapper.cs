@@ -76,16 +76,16 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Mappers
             string message;
             switch (operationTypeId)
             {
-                case CASHIER_MOVEMENT.TITO_OFFLINE_TICKET_COLLECTION:
+                case CASHIER_MOVEMENT.CASHIER_MOVEMENT_TERMINAL_REFILL_HOPPER:
                     message = "Terminal_Refill_hopper";
                     break;
-                case CASHIER_MOVEMENT.SUB_WITHDRAW:
+                case CASHIER_MOVEMENT.BILL_COLLECTION_TERMINAL:
                     message = "Sub_withdrawMoney_from_terminal";
                     break;
-                case CASHIER_MOVEMENT.COLLECT_DROPBOX_COINS:
+                case CASHIER_MOVEMENT.COLLECT_DROPBOX_TERMINAL:
                     message = "collect_dropbox_terminal";
                     break;
-                case CASHIER_MOVEMENT.OPERATIONAL_DEPOSITS:
+                case CASHIER_MOVEMENT.COLLECT_OPERATIONAL_DEPOSITS:
                     message = "operational_deposits_terminal";
                     break;
                 default:

@@ -238,9 +238,9 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         if (_sql_rd.Read())
                         {
                             CageMovementId = GetValue<long>(_sql_rd, "CGM_MOVEMENT_ID", -1);
-                            // A NULL status falls back to -1 before the cast, which matches no
-                            // named status value.
-                            CashierSessionStatus = (CASHIER_SESSION_STATUS) GetValue<short>(_sql_rd, "CS_STATUS", -1);
+                            // A NULL status reads as 0 before the cast (-1 is the index: the
+                            // column is looked up by name).
+                            CashierSessionStatus = (CASHIER_SESSION_STATUS) GetValue<int>(_sql_rd, "CS_STATUS", -1);
                         }
                     }
                 }

@@ -37,8 +37,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         /// <summary>
         /// Every row sent goes through the insert command only, and the currency type is always
         /// Bills, whatever the table holds. Only rows in the Added state are written; Modified rows
-        /// would need an update command. This method returns true on every path, including after a
-        /// logged exception.
+        /// would need an update command. This method returns false after a logged exception.
         /// </summary>
         public bool GetUpdateCageStock(DataTable cageStock, SqlTransaction trx)
         {
@@ -70,7 +69,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                 Log.Exception(_ex);
             }
 
-            return true;
+            return false;
         }
 
         #endregion Methods

@@ -86,6 +86,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     // These negative codes and "X02" are fixed literals that the generated SQL
                     // matches against. Change them only together with the database.
                     _sql_cmd.Parameters.Add("@pCageTicketCode", SqlDbType.Int).Value = -200;
+                    _sql_cmd.Parameters.Add("@pCageCoinsCode", SqlDbType.Int).Value = -100;
                     _sql_cmd.Parameters.Add("@pCageBankCardCode", SqlDbType.Int).Value = -1;
                     _sql_cmd.Parameters.Add("@pCageCheckCode", SqlDbType.Int).Value = -2;
                     _sql_cmd.Parameters.Add("@pCageCard2GoCode", SqlDbType.Int).Value = -6;

@@ -99,8 +99,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
           _sql_cmd.Parameters.Add("@pStackerCollectionId", SqlDbType.BigInt).Value = moneyCollectionId;
           _sql_cmd.Parameters.Add("@pCageMovementId", SqlDbType.BigInt).Value = cageMovementId;
           // The terminal and national currency parameters are needed only by the dual-currency
-          // query used for gaming table closing.
-          if (isFloorDualCurrencyEnabled && operationType == CageOperationType.FromGamingTableClosing)
+          // query used for reading from a terminal.
+          if (isFloorDualCurrencyEnabled && operationType == CageOperationType.FromTerminal)
           {
             _sql_cmd.Parameters.Add("@pTerminalISOCode", SqlDbType.NVarChar).Value = terminalIsoCode;
             _sql_cmd.Parameters.Add("@pNationalCurrency", SqlDbType.NVarChar).Value = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();

@@ -51,7 +51,7 @@ namespace Bralavia.Constants.Legacy
 
     public enum SOFTCOUNT_EDIT_RESULT { SOFT_COUNT_CORRECT = 0, ROWS_MISSING = 1, NON_IMPORT_ROW_MISSING = 2 }
 
-    public enum STATUS_DATA_CENTRAL { NON_IMPORT = 0, IMPORTED = 1, IMPORTED_NO_COLLECTOR = 2, NON_IMPORT_NOT_COLLECTION = 3 }
+    public enum STATUS_DATA_CENTRAL { IMPORTED = 0, NON_IMPORT = 1, IMPORTED_NO_COLLECTOR = 2, NON_IMPORT_NOT_COLLECTION = 3 }
 
     public enum STATUS_TICKET { ALLOW_COLLECTION = 0, NOT_ALLOW_COLLECTION = 1, DO_NOT_EXIST = 2 }
 
@@ -120,16 +120,17 @@ namespace Bralavia.Constants.Legacy.Cages
     FromTerminal_ToGamingTables = 0x100000,
   }
 
-  /// <summary>Cage movement status codes (CGM_STATUS); Sent and Sended name one state.</summary>
+  /// <summary>Cage movement status codes (CGM_STATUS); Sent is pending at its target, Sended
+  /// and its two siblings are closed by the soft count.</summary>
   public enum CageStatus
   {
     OK = 0,
     Sent = 1,
-    Sended = Sent,
     Canceled = 2,
     SendedDifferences = 3,
     SendedClosedDifferences = 4,
     CollectionPending = 5,
+    Sended = 6,
   }
 
   public enum CageTargetType { User = 0, Tables = 1 }

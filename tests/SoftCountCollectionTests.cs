@@ -40,14 +40,16 @@ namespace Bralavia.Business.Cage.Tests
 
       DataTable _details = null, _tables = null;
       Assert.True(Control.SoftCountInteractor.FillSoftCountMoneyCollectionDetail(31, new List<long> { 31 }, SoftCountDefinitions.COLLECTION_MODE.TOTAL, ref _details));
-      Assert.True(Control.SoftCountInteractor.FillSoftCountMoneyCollectionDetail(31, new List<long> { 31 }, SoftCountDefinitions.COLLECTION_MODE.GAMING_TABLE, ref _tables));
+      Assert.True(Control.SoftCountInteractor.FillSoftCountMoneyCollectionDetail(0, new List<long> { 31 }, SoftCountDefinitions.COLLECTION_MODE.GAMING_TABLE, ref _tables));
 
       Assert.Equal(3, _details.Rows[0]["EXPECTED_BILLS_DENOMINATION_QUANTITY"]);
       List<Stubs.SqlRequest> _requests = Server.RequestsWith("INTO   #TEMP_COLLECTION");
       Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.CLOSED_BALANCED, _requests[0]["@pStatus1"]);
       Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.CLOSED_IMBALANCE, _requests[0]["@pStatus2"]);
+      // Gaming tables of a list match pending collections only.
+      Assert.Contains("MC_STATUS IN (@pStatus, @pStatus1, @pStatus2)", _requests[1].Text);
       Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.PENDING_TO_COLLECT, _requests[1]["@pStatus1"]);
-      Assert.Null(_requests[1]["@pStatus2"]);
+      Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.PENDING_TO_COLLECT, _requests[1]["@pStatus2"]);
     }
 
     [Fact]
@@ -115,9 +117,12 @@ namespace Bralavia.Business.Cage.Tests
 
     /// <summary>
     /// A stored soft count 77 with stackers 77 and 99, merged through GetSoftCountCollections with
-    /// collection 31 (stacker 77) and collection 32 (stacker 88).
+    /// collection 31 (stacker 77) and collection 32 (stacker 88). A Stored partial type is the
+    /// half of collection 31 saved before (5.00 and 2 promotional non-redeemable tickets), which
+    /// stacker 77 of the file then targets.
     /// </summary>
-    private DataTable Merge(out Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts, out List<long> _central, out ImportId _machine_id_type, out string _merged_field)
+    private DataTable Merge(out Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts, out List<long> _central, out ImportId _machine_id_type, out string _merged_field,
+                            bool CollectionGT = false, PartialCollectionType Stored = PartialCollectionType.NONE)
     {
       Bralavia.Business.Cage.UseCases.Interfaces.IDataAccessManager _data_access = ((Bralavia.Business.Cage.UseCases.Interactors.SoftCountInteractor)Control.SoftCountInteractor).DataAccessManager;
       Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _file = new Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts(_data_access);
@@ -125,7 +130,8 @@ namespace Bralavia.Business.Cage.Tests
       {
         Bralavia.Business.Cage.Domain.Entities.SoftCount _count = new Bralavia.Business.Cage.Domain.Entities.SoftCount(_data_access)
         {
-          m_soft_count_machine_id = _stacker.ToString(), m_target_stacker_id = _stacker, m_soft_sount_machine_id_type = ImportId.SOFT_COUNT_ID_USE_EXPECTED_STACKER,
+          m_soft_count_machine_id = _stacker.ToString(), m_soft_sount_machine_id_type = ImportId.SOFT_COUNT_ID_USE_EXPECTED_STACKER,
+          m_target_collection_id = Stored != PartialCollectionType.NONE && _stacker == 77 ? 31 : 0,
         };
         _count.AddBillDenomination(new Bralavia.Business.Cage.Domain.Entities.DenominationCount { Denomination = 100m, Count = _stacker == 77 ? 3 : 1 });
         _file.AddSoftCount(_count, _count.m_soft_count_machine_id);
@@ -138,9 +144,15 @@ namespace Bralavia.Business.Cage.Tests
                        _file.SerializationSoftCount(_file.m_soft_count), _file.Serialize(new List<long>()), _file.Serialize(new List<string>()),
                        null, null, null, null, null, null, null, "MXN" }));
       DataTable _collections = MoneyCollections(
-        new object[] { 31L, 77L, 5, (int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED, 0m, 0 },
-        new object[] { 32L, 88L, 6, (int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED, 0m, 0 });
+        new object[] { 31L, 77L, 5, 0, 0m, 0 },
+        new object[] { 32L, 88L, 6, 0, 0m, 0 });
       _collections.Rows[0]["EXPECTED_BILLS"] = 300m;
+      _collections.Rows[0]["PARTIAL_TYPE"] = (int)Stored;
+      if (Stored != PartialCollectionType.NONE)
+      {
+        _collections.Rows[0]["PARTIAL_COLLECTED_PROMO_NR_TICKETS_AMOUNT"] = 5m;
+        _collections.Rows[0]["PARTIAL_COLLECTED_PROMO_NR_TICKETS_COUNT"] = 2m;
+      }
       Server.Register("MC_STACKER_ID AS STACKER_ID", _collections);
 
       _machine_id_type = ImportId.SOFT_COUNT_ID_NAME;
@@ -149,9 +161,32 @@ namespace Bralavia.Business.Cage.Tests
       DataTable _merged = null;
       _central = new List<long>();
       Assert.True(Control.SoftCountInteractor.GetSoftCountCollections(PartialCollectionType.NONE, SoftCountDefinitions.COLLECTION_MODE.TOTAL, ref _machine_id_type,
-                                                                      ref _merged_field, 77, ref _soft_counts, ref _merged, ref _central, false));
+                                                                      ref _merged_field, 77, ref _soft_counts, ref _merged, ref _central, CollectionGT));
 
       return _merged;
+    }
+
+    [Fact]
+    public void KeepsGamingTableWhoseMovementIsSentAndPending()
+    {
+      Server.Register("FROM      GAMING_TABLES", Table(new[] { "GAMING_TABLE_ID", "FLOOR_ID", "NAME", "ISO_CODE", "TABLE_CODE" }, new object[] { 3, "GT-3", "Blackjack 3", "MXN", "BJ3" }));
+      DataTable _tables = MoneyCollections(new object[] { 41L, 3, 3, 0, 0m, 0 });
+      _tables.Rows[0]["CAGE_MOVEMENT_ID"] = 950L;
+      _tables.Rows[0]["CAGE_MOVEMENT_STATUS"] = (int)CageStatus.Sent;
+      Server.Register("GT_GAMING_TABLE_ID AS STACKER_ID", _tables);
+      Server.Register("SELECT TOP 1 MC_COLLECTION_ID", Table(new[] { "MC_COLLECTION_ID", "CGM_MOVEMENT_DATETIME", "CGM_STATUS", "CGM_MOVEMENT_ID" },
+        new object[] { 41L, new DateTime(2026, 12, 3, 4, 0, 0), (int)CageStatus.Sent, 950L }));
+
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field, true);
+
+      DataRow _table = _merged.Rows.Cast<DataRow>().Single();
+      Assert.Equal("Blackjack 3", _table["BASE_NAME"]);
+      Assert.Equal("BJ3", _table["TABLE_CODE"]);
+      Assert.Equal("1", _table["COLOR_ORDER"]);
     }
 
     [Fact]
@@ -170,7 +205,12 @@ namespace Bralavia.Business.Cage.Tests
       DataRow _matched = _merged.Select("STACKER_ID = 77").Single();
       Assert.Equal(300m, _matched["COLLECTED_BILLS"]);
       Assert.Equal(3, _matched["COLLECTED_BILL_COUNT"]);
-      Assert.Equal((int)SoftCountDefinitions.STATUS_DATA_CENTRAL.NON_IMPORT, _merged.Select("STACKER_ID = 88").Single()["NON_IMPORT"]);
+      // Matched and its collected amounts equal the expected ones: green.
+      Assert.Equal((int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED, _matched["NON_IMPORT"]);
+      Assert.Equal("1", _matched["COLOR_ORDER"]);
+      DataRow _no_file = _merged.Select("STACKER_ID = 88").Single();
+      Assert.Equal((int)SoftCountDefinitions.STATUS_DATA_CENTRAL.NON_IMPORT, _no_file["NON_IMPORT"]);
+      Assert.Equal("3", _no_file["COLOR_ORDER"]);
       DataRow _file_only = _merged.Select("STACKER_ID = 99").Single();
       Assert.Equal((int)SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED_NO_COLLECTOR, _file_only["NON_IMPORT"]);
       Assert.Equal("4", _file_only["COLOR_ORDER"]);
@@ -178,26 +218,25 @@ namespace Bralavia.Business.Cage.Tests
     }
   
     /// <summary>Collection 31 expects three 100 bills; the cage session 12 belongs to vault 4.</summary>
-    private void RegisterExpectedBills()
+    private DataTable RegisterExpectedBills()
     {
-      DataTable _expected = Table(new[] { "TYPE", "DENOMINATION", "DENOMINATION_NUMERIC", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID", "STACKER_ID" },
-        new object[] { (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, "100", 100m, 3, 300m, 31L, 77 });
+      DataTable _expected = Table(new[] { "TYPE", "DENOMINATION", "DENOMINATION_NUMERIC", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID" },
+        new object[] { (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, "100", 100m, 3, 300m, 31L });
       foreach (string _name in new[] { "TICKET_NUMBER", "TICKET_COLLECTED", "TICKET_ID", "CAGE_MOVEMENT_ID" }) _expected.Columns.Add(_name, typeof(long));
-      foreach (string _name in new[] { "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "COLLECTED_BILLS_DENOMINATION_QUANTITY", "COLLECTED_BILLS_TOTAL_AMOUNT" }) _expected.Columns.Add(_name, typeof(int));
+      foreach (string _name in new[] { "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "COLLECTED_BILLS_DENOMINATION_QUANTITY", "COLLECTED_BILLS_TOTAL_AMOUNT", "STACKER_ID" }) _expected.Columns.Add(_name, typeof(int));
       _expected.Columns.Add("TICKET_AMOUNT", typeof(decimal));
       Server.Register("INTO   #TEMP_COLLECTION", _expected);
       Server.Register("FROM CAGE_SESSIONS WHERE CGS_CAGE_SESSION_ID", Table(new[] { "CGS_VAULT_ID" }, new object[] { 4 }));
+      return _expected;
     }
 
-    [Fact]
-    public void CollectsMergedSoftCount()
+    /// <summary>
+    /// The rows CollectSoftCounts reads for collection 31 (cage movement 900, cashier session 42)
+    /// stored with the partial type Partial, and one affected row for each write; gives the table
+    /// of its expected details.
+    /// </summary>
+    private DataTable RegisterCollect(PartialCollectionType Partial)
     {
-      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
-      List<long> _central;
-      ImportId _machine_id_type;
-      string _merged_field;
-      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
-
       GeneralParam("RegionalOptions", "CurrencyISOCode", "MXN");
       Server.RegisterRows("SET   SC_TYPE = @pType", 1);
       Server.Register("UPDATE SEQUENCES", Table(new[] { "SEQ_NEXT_VALUE" }, new object[] { 9L }));
@@ -206,7 +245,7 @@ namespace Bralavia.Business.Cage.Tests
       Server.RegisterRows("IF (EXISTS( SELECT 1 FROM CAGE_MOVEMENTS", 1);
       DataTable _money_collections = Table(new[] { "MC_COLLECTION_ID", "MC_USER_ID", "MC_COLLECTION_DATETIME", "MC_STATUS", "MC_CASHIER_SESSION_ID", "MC_COLLECTED_BILL_AMOUNT",
                                               "MC_COLLECTED_BILL_COUNT", "MC_COLLECTED_TICKET_AMOUNT", "MC_COLLECTED_TICKET_COUNT", "NEW_STATUS", "MC_PARTIAL_TYPE", "MC_WORKING_DAY" },
-        new object[] { 31L, 0, new DateTime(2026, 12, 3), (int)TITO_MONEY_COLLECTION_STATUS.OPEN, 42L, 0m, 0, 0m, 0, 0, 0, 0 });
+        new object[] { 31L, 0, new DateTime(2026, 12, 3), (int)TITO_MONEY_COLLECTION_STATUS.OPEN, 42L, 0m, 0, 0m, 0, 0, (int)Partial, 0 });
       foreach (string _name in new[] { "RE_TICKET", "PROMO_RE_TICKET", "PROMO_NR_TICKET" })
       {
         _money_collections.Columns.Add("MC_COLLECTED_" + _name + "_AMOUNT", typeof(decimal)).DefaultValue = 0m;
@@ -215,7 +254,7 @@ namespace Bralavia.Business.Cage.Tests
       foreach (DataColumn _column in _money_collections.Columns) if (_money_collections.Rows[0].IsNull(_column)) _money_collections.Rows[0][_column] = _column.DefaultValue;
       Server.Register("0 AS NEW_STATUS", _money_collections);
       Server.RegisterRows("SET   MC_USER_ID = @pUserId", 1);
-      RegisterExpectedBills();
+      DataTable _expected = RegisterExpectedBills();
       Server.Register("AS AMOUNT_TO_DEPOSIT", Table(new[] { "SESSION_ID", "TERMINAL_ID", "USER_TYPE", "COLLECTION_ID", "AMOUNT_TO_DEPOSIT", "COLLECTED_BILL_AMOUNT", "COLLECTED_TICKET_AMOUNT" },
         new object[] { 42L, 5, (short)Bralavia.Enums.GU_USER_TYPE.USER, 31L, 0m, 0m, 0m }));
       Server.Register("SELECT TE_NAME FROM TERMINALS", Table(new[] { "TE_NAME" }, new object[] { "EGM-5" }));
@@ -227,15 +266,39 @@ namespace Bralavia.Business.Cage.Tests
       Server.Register("CageUpdateMeter", Table(new[] { "METER", "SESSION_METER" }, new object[] { 300m, 300m }));
       Server.Register("FROM CASHIER_TERMINALS WHERE CT_NAME", Table(new[] { "CT_CASHIER_ID" }, new object[] { 3 }));
       Server.RegisterRows("UPDATE CASHIER_SESSIONS SET CS_STATUS", 1);
+      return _expected;
+    }
 
-      DataTable _ticket_errors, _discarded;
+    /// <summary>Collects collection 31 with the merged soft count, as the partial type Partial; commits when it succeeds.</summary>
+    private bool Collect(DataTable _merged, Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts, ImportId _machine_id_type, string _merged_field,
+                         PartialCollectionType Partial, out DataTable _ticket_errors)
+    {
+      DataTable _discarded;
       using (DB_TRX _db_trx = new DB_TRX())
       {
-        Assert.True(Control.SoftCountInteractor.CollectSoftCounts(ref _merged, ref _soft_counts, new List<long> { 31 }, 7, "jdoe", 12, out _ticket_errors, _db_trx,
-                                                                  PartialCollectionType.NONE, PartialCollectionType.NONE, 0, 0, _machine_id_type, _merged_field,
-                                                                  SoftCountDefinitions.COLLECTION_MODE.TOTAL, out _discarded, new DateTime(2026, 12, 3), false));
+        if (!Control.SoftCountInteractor.CollectSoftCounts(ref _merged, ref _soft_counts, new List<long> { 31 }, 7, "jdoe", 12, out _ticket_errors, _db_trx,
+                                                           Partial, PartialCollectionType.NONE, 0, 0, _machine_id_type, _merged_field,
+                                                           SoftCountDefinitions.COLLECTION_MODE.TOTAL, out _discarded, new DateTime(2026, 12, 3), false))
+        {
+          return false;
+        }
         _db_trx.Commit();
+        return true;
       }
+    }
+
+    [Fact]
+    public void CollectsMergedSoftCount()
+    {
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
+      RegisterCollect(PartialCollectionType.NONE);
+
+      DataTable _ticket_errors;
+      Assert.True(Collect(_merged, _soft_counts, _machine_id_type, _merged_field, PartialCollectionType.NONE, out _ticket_errors));
 
       Assert.Equal(0, _ticket_errors.Rows.Count);
       Assert.Equal(SoftCountStatus.COLLECTED, _soft_counts.m_status);
@@ -258,6 +321,71 @@ namespace Bralavia.Business.Cage.Tests
     }
   
     [Fact]
+    public void CollectsBillsOnTopOfSavedTicketPartial()
+    {
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field, false, PartialCollectionType.PARTIAL_IMPORT_TICKETS);
+      GeneralParam("SoftCount", "PartialClose", "1");
+      RegisterCollect(PartialCollectionType.PARTIAL_IMPORT_TICKETS);
+
+      DataTable _ticket_errors;
+      Assert.True(Collect(_merged, _soft_counts, _machine_id_type, _merged_field, PartialCollectionType.PARTIAL_IMPORT_BILLS, out _ticket_errors));
+
+      // The saved ticket half is kept whole: the promotional non-redeemable amount and count.
+      Stubs.SqlRequest _collection = Sent("SET   MC_USER_ID = @pUserId");
+      Assert.Equal(5m, _collection["@pPromoNRTicketAmount"]);
+      Assert.Equal(2, _collection["@pPromoNRTicketCount"]);
+    }
+
+    [Fact]
+    public void StopsCollectingWhenDiscardedTicketIsNotRecorded()
+    {
+      Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
+      List<long> _central;
+      ImportId _machine_id_type;
+      string _merged_field;
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
+      GeneralParam("TITO", "DiscardTicket.Collection", "1");
+      // Ticket 7001 of collection 31 was already collected by collection 30.
+      DataRow _ticket = RegisterCollect(PartialCollectionType.NONE).Rows.Add();
+      _ticket["TYPE"] = (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.TICKET;
+      _ticket["DENOMINATION"] = "";
+      _ticket["COLLECTION_ID"] = 31L;
+      _ticket["TICKET_NUMBER"] = 123456L;
+      _ticket["TICKET_AMOUNT"] = 25m;
+      _ticket["TICKET_COLLECTED"] = 30L;
+      _ticket["TICKET_ID"] = 7001L;
+
+      DataTable _ticket_errors;
+      Assert.False(Collect(_merged, _soft_counts, _machine_id_type, _merged_field, PartialCollectionType.NONE, out _ticket_errors));
+      Assert.Equal(7001L, Sent("SOFT_COUNT_DISCARDED_TICKETS")["@pTicketId"]);
+    }
+
+    [Fact]
+    public void RecountOfGamingTableReplacesItsMovementDetails()
+    {
+      Server.RegisterRows("DELETE   CAGE_MOVEMENT_DETAILS", 1);
+      Server.RegisterRows("INSERT INTO   CAGE_MOVEMENT_DETAILS", 1);
+      // Movement 950 of collection 41 as the collection read and updated it.
+      DataTable _movements = Table(new[] { "MC_COLLECTION_ID", "CGM_MOVEMENT_ID", "MC_CASHIER_SESSION_ID", "MC_TERMINAL_ID", "CGM_STATUS", "NEW_STATUS" },
+        new object[] { 41L, 950L, 42L, 3, (int)CageStatus.Sent, (int)CageStatus.Sended });
+      _movements.AcceptChanges();
+      DataTable _details = Table(new[] { "COLLECTION_ID", "DENOMINATION", "COLLECTED_BILLS_DENOMINATION_QUANTITY" }, new object[] { 41L, "100", 3 });
+
+      using (DB_TRX _db_trx = new DB_TRX())
+      {
+        Assert.True(((Bralavia.Business.Cage.UseCases.Interactors.SoftCountInteractor)Control.SoftCountInteractor).DataAccessManager.MoneyCollectionRepository
+                      .InsertCageMovementDetails(_details, _movements, "MXN", _db_trx.SqlTransaction));
+      }
+
+      Assert.Equal(950L, Sent("DELETE   CAGE_MOVEMENT_DETAILS")["@pCageMovementId"]);
+      Assert.Equal(950L, Sent("INSERT INTO   CAGE_MOVEMENT_DETAILS")["@pMovementId"]);
+    }
+
+    [Fact]
     public void ComparesMergedCollectionWithItsDetail()
     {
       Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts;
@@ -265,10 +393,13 @@ namespace Bralavia.Business.Cage.Tests
       ImportId _machine_id_type;
       string _merged_field;
       DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
-      RegisterExpectedBills();
       _soft_counts.m_soft_count["77"].m_target_collection_id = 31;
 
+      // No detail can be read: the status is not reported.
       Dictionary<long, CageStatus> _status;
+      Assert.False(Control.SoftCountInteractor.GetCollectedSoftCountWithStatus(new List<long> { 31 }, _machine_id_type, _merged_field, ref _merged, _soft_counts,
+                                                                               SoftCountDefinitions.COLLECTION_MODE.TOTAL, SoftCountStatus.Pending, false, out _status));
+      RegisterExpectedBills();
       Assert.True(Control.SoftCountInteractor.GetCollectedSoftCountWithStatus(new List<long> { 31 }, _machine_id_type, _merged_field, ref _merged, _soft_counts,
                                                                               SoftCountDefinitions.COLLECTION_MODE.TOTAL, SoftCountStatus.Pending, false, out _status));
       Assert.Equal(CageStatus.Sended, _status[31]);

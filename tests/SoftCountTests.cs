@@ -201,8 +201,10 @@ namespace Bralavia.Business.Cage.Tests
 
       Assert.True(Control.SoftCountInteractor.ValidateTickets(new List<ImportedTicketNumber> { new ImportedTicketNumber { Number = 123456 } }));
       Assert.True(Control.SoftCountInteractor.ValidateTickets(new List<ImportedTicketNumber>()));
+      // A ticket that is not in TICKETS fails the list.
+      Assert.False(Control.SoftCountInteractor.ValidateTickets(new List<ImportedTicketNumber> { new ImportedTicketNumber { Number = 123456 }, new ImportedTicketNumber { Number = 999 } }));
 
-      Stubs.SqlRequest _request = Sent(VALIDATE);
+      Stubs.SqlRequest _request = Server.RequestsWith(VALIDATE)[0];
       Assert.Equal(ValidationNumberManager.Encrypt(123456), _request["@pTicketNumber0"]);
       Assert.EndsWith("(@pTicketNumber0)" + Environment.NewLine + ") AS V(N))", _request.Text);
     }
@@ -210,12 +212,15 @@ namespace Bralavia.Business.Cage.Tests
     [Fact]
     public void FindsTargetMoneyCollectionOfMachine()
     {
-      Server.Register("FROM @XML.nodes", Table(new[] { "EGM", "MC" }, new object[] { "EGM-5", 31L }, new object[] { "EGM-6", 32L }));
+      Server.Register("FROM @XML.nodes", Table(new[] { "EGM", "MC" }, new object[] { "EGM-5", 31L }, new object[] { "EGM-6", 32L })).When("@pId", 77L);
+      Server.Register("FROM @XML.nodes", Table(new[] { "EGM", "MC" }, new object[] { "EGM-6", 40L })).When("@pId", 78L);
 
       Assert.Equal(32, Control.SoftCountInteractor.GetTargetMoneyCollectionId(77, "EGM-6"));
       Assert.Equal(0, Control.SoftCountInteractor.GetTargetMoneyCollectionId(77, "EGM-9"));
       Assert.Equal(0, Control.SoftCountInteractor.GetTargetMoneyCollectionId(-1, "EGM-5"));
-      Assert.Equal(77L, Sent("FROM @XML.nodes")["@pId"]);
+      // Another soft count reads its own targets.
+      Assert.Equal(40, Control.SoftCountInteractor.GetTargetMoneyCollectionId(78, "EGM-6"));
+      Assert.Equal(77L, Server.RequestsWith("FROM @XML.nodes")[0]["@pId"]);
     }
   }
 }

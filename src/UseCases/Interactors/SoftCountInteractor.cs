@@ -288,7 +288,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                         switch (MachineIdType)
                         {
                             case FileCollection.ImportId.SOFT_COUNT_ID_USE_EXPECTED_STACKER:
-                                _map_dr["STACKER_ID"] = _sc_id.Value.m_target_stacker_id;
+                                _map_dr["STACKER_ID"] = _sc_id.Value.m_soft_count_machine_id;
                                 break;
 
                             case FileCollection.ImportId.SOFT_COUNT_ID_NAME:
@@ -473,6 +473,10 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                         }
                     }
                 }
+                else
+                {
+                    return false;
+                }
                 return true;
             }
             catch (Exception _ex)
@@ -561,9 +565,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
             {
                 if (Int64.TryParse(DataRow["TICKET_ID"].ToString(), out _ticket_id))
                 {
-                    DataAccessManager.TicketsRepository.InsertDiscartedTickets(_ticket_id, SoftCountId, MoneyCollectionId, Trx);
-
-                    return true;
+                    return DataAccessManager.TicketsRepository.InsertDiscartedTickets(_ticket_id, SoftCountId, MoneyCollectionId, Trx);
                 }
 
 
@@ -822,13 +824,13 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_TICKETS_AMOUNT"].ToString(), out _collected_tickets);
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_TICKETS_COUNT"].ToString(), out _collected_tickets_count);
                                 // The ticket breakdowns are written straight into the shared
-                                // SoftCount, so later readers see the partial values. The promo
-                                // non-redeemable count is not overwritten.
+                                // SoftCount, so later readers see the partial values.
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_RE_TICKETS_AMOUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_re_amount);
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_RE_TICKETS_COUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_re_count);
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_RE_TICKETS_AMOUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_re_amount);
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_RE_TICKETS_COUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_re_count);
                                 Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_NR_TICKETS_AMOUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_nr_amount);
+                                Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_NR_TICKETS_COUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_nr_count);
                                 break;
                             case FileCollection.PartialCollectionType.PARTIAL_NON_IMPORT:
                                 _partial_type = (KeepingImportData == FileCollection.PartialCollectionType.NONE ? FileCollection.PartialCollectionType.PARTIAL_IMPORT_AND_MANUAL : _partial_type);
@@ -846,6 +848,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                                     Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_RE_TICKETS_AMOUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_re_amount);
                                     Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_RE_TICKETS_COUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_re_count);
                                     Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_NR_TICKETS_AMOUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_nr_amount);
+                                    Decimal.TryParse(datarows[0]["PARTIAL_COLLECTED_PROMO_NR_TICKETS_COUNT"].ToString(), out _soft_count.TicketList.m_total_ticket_promo_nr_count);
                                 }
                                 break;
                         }
@@ -1693,18 +1696,17 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                             {
                                 case SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED:
 
-                                    Double diffBill, diffTick, collectedBill, collectedBillCount, collectedTick, collectedTickCount;
+                                    Double diffBill, diffTick, collectedBill, expectedBill, collectedTick, expectedTick;
 
                                     collectedBill = Convert.ToDouble(tmpRow["COLLECTED_BILLS"]);
-                                    collectedBillCount = Convert.ToDouble(tmpRow["COLLECTED_BILL_COUNT"]);
+                                    expectedBill = Convert.ToDouble(tmpRow["EXPECTED_BILLS"]);
                                     collectedTick = Convert.ToDouble(tmpRow["COLLECTED_TICKETS"]);
-                                    collectedTickCount = Convert.ToDouble(tmpRow["COLLECTED_TICKET_COUNT"]);
+                                    expectedTick = Convert.ToDouble(tmpRow["EXPECTED_TICKETS"]);
 
-                                    // This subtracts a count from an amount. A row is green only
-                                    // when both differences are 0, for example 50 bills with 50 as
-                                    // the amount.
-                                    diffBill = collectedBill - collectedBillCount;
-                                    diffTick = collectedTick - collectedTickCount;
+                                    // A row is green only when the collected bills and tickets
+                                    // amounts equal the expected ones.
+                                    diffBill = collectedBill - expectedBill;
+                                    diffTick = collectedTick - expectedTick;
 
                                     if ((diffBill == 0 && diffTick == 0))
                                     {
@@ -3174,7 +3176,9 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
 
             using (DB_TRX _db_trx = new DB_TRX())
             {
-                return DataAccessManager.TicketsRepository.ValidateTickets(ref TicketsList, ref _dup_tickets, ref _validated_tickets, _db_trx.SqlTransaction);
+                // True only when every ticket of the list was found.
+                return DataAccessManager.TicketsRepository.ValidateTickets(ref TicketsList, ref _dup_tickets, ref _validated_tickets, _db_trx.SqlTransaction)
+                    && TicketsList.TrueForAll(_ticket => _dup_tickets.Contains(_ticket.Number));
             }
         }
 

@@ -423,10 +423,11 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
           _sql_cmd.Parameters.Add("@pMoneyCollectionId", SqlDbType.BigInt).Value = MoneyCollectionId;
 
           // Gaming tables match only pending collections. Other modes match collections already
-          // closed, balanced or imbalanced, and @pStatus2 is added only in those modes.
+          // closed, balanced or imbalanced.
           if (CollectionMode == SoftCountDefinitions.COLLECTION_MODE.GAMING_TABLE)
           {
             _sql_cmd.Parameters.Add("@pStatus1", SqlDbType.Int).Value = WELVOLIA.Common.TITO_MONEY_COLLECTION_STATUS.PENDING_TO_COLLECT;
+            _sql_cmd.Parameters.Add("@pStatus2", SqlDbType.Int).Value = WELVOLIA.Common.TITO_MONEY_COLLECTION_STATUS.PENDING_TO_COLLECT;
           }
           else
           {
@@ -608,9 +609,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         _da = new SqlDataAdapter();
         _da.InsertCommand = new SqlCommand(Queries.DeleteAllBillsCageMovement(), Trx.Connection, Trx);
         _da.InsertCommand.Parameters.Add("@pCageMovementId", SqlDbType.BigInt).SourceColumn = "CGM_MOVEMENT_ID";
-        // Rows of CageMovements run the delete only if they are in Added state; rows loaded by a
-        // fill and accepted are skipped.
-        _da.Update(CageMovements);
+        // A distinct table of movement ids, whose rows are Added, so each movement gets one delete.
+        _da.Update(new DataView(CageMovements).ToTable(true, new String[] { "CGM_MOVEMENT_ID" }));
         
         _sw.Stop();
         Log.Message(String.Format("   07.InsertCageMovementDetails - 01.DeleteAllBillsCageMovement - TotalEllapsed:{0} ms.", _sw.ElapsedMilliseconds));

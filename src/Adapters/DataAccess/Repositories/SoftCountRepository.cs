@@ -145,6 +145,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         }
 
         private Dictionary<string, long> TargetMoneyCollections;
+        private long TargetSoftCountId;
         public long GetTargetMoneyCollectionId(SqlTransaction trx, long SoftCountId, string MachineId)
         {
             long _result = 0;
@@ -155,13 +156,13 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                 if (SoftCountId == -1)
                     return _result;
 
-                // The lookup table is filled once, from the first soft count id passed in, and
-                // reused for later calls while it holds any entry. A call with a different soft
-                // count id still reads the table built for the first one. If the first load
-                // returns no rows, the table stays empty and is queried again on the next call.
-                if (TargetMoneyCollections == null || TargetMoneyCollections.Keys.Count == 0)
+                // The lookup table is filled for a soft count id and reused for later calls with
+                // the same id while it holds any entry; another id rebuilds it. If a load returns
+                // no rows, the table stays empty and is queried again on the next call.
+                if (TargetMoneyCollections == null || TargetMoneyCollections.Keys.Count == 0 || TargetSoftCountId != SoftCountId)
                 {
                     TargetMoneyCollections = new Dictionary<string, long>();
+                    TargetSoftCountId = SoftCountId;
                     using (SqlCommand _sql_cmd = new SqlCommand(Queries.GetTargetMoneyCollections(), trx.Connection, trx))
                     {
                         _sql_cmd.Parameters.Add("@pId", SqlDbType.BigInt).Value = SoftCountId;

@@ -206,6 +206,8 @@ namespace Bralavia.Business.Cage.Tests
 
       Stubs.SqlRequest _request = Server.RequestsWith(VALIDATE)[0];
       Assert.Equal(ValidationNumberManager.Encrypt(123456), _request["@pTicketNumber0"]);
+      // The plain number is read as the BIGINT its reader unboxes.
+      Assert.Contains("CAST(dbo.DecryptTicketNumber(TI_VALIDATION_NUMBER) AS BIGINT) AS TICKET_NUMBER", _request.Text);
       Assert.EndsWith("(@pTicketNumber0)" + Environment.NewLine + ") AS V(N))", _request.Text);
     }
 

@@ -275,10 +275,10 @@ namespace Bralavia.Business.Cage.Domain.Entities
           }
           _rows = null;
         }
+        // The validated ticket lines are replaced by the edited list; with no rows from the
+        // repository they stay as they are.
+        m_validated_ticket_lines = _validated_ticket_lines_edited.ToArray();
       }
-      // The validated ticket lines are replaced by the edited list. When the repository returns no
-      // rows the list is empty, so every ticket line is dropped from the later import.
-      m_validated_ticket_lines = _validated_ticket_lines_edited.ToArray();
 
       _data_fixed = new DataTable();
       _data_fixed.Columns.Add("EGM", typeof(String));
@@ -506,18 +506,15 @@ namespace Bralavia.Business.Cage.Domain.Entities
         }
       }
 
-      // Ticket numbers missing from the database are reported per line. The line is found again by
-      // substring search, so the first line containing that text is the one flagged.
+      // Ticket numbers missing from the database are reported per line, each at its own line.
       if (_tickets_in_file.Count > 0)
       {
         IList<long> tickets_in_file_validated = GetTicketsInDb(_tickets_in_file);
         if (!(tickets_in_file_validated.Count == _tickets_in_file.Count))
         {
           var _list_error_lines = NotFoundTickets(tickets_in_file_validated, m_validated_ticket_lines);
-          foreach (var _line in _list_error_lines)
+          foreach (var Index in _list_error_lines)
           {
-            var Index = GetIndexValue(m_validated_ticket_lines, _line);
-
             var _error = new ImportedError();
             _error.Line = Index + 1;
             _error.Error = Resource.String("STR_SOFT_COUNT_INVALID_VALIDATION_NUMBER");
@@ -561,17 +558,22 @@ namespace Bralavia.Business.Cage.Domain.Entities
 
     /// <summary>
     /// Lines whose text after the first comma is not a number are silently skipped, and so are null
-    /// entries, which raise inside the try. Each remaining line is returned when its number is not
-    /// in the found list.
+    /// entries, which raise inside the try, and TOTAL lines. The index of each remaining line is
+    /// returned when its number is not in the found list.
     /// </summary>
-    private static List<string> NotFoundTickets(IList<long> ticksOk, string[] TicksAll)
+    private static List<int> NotFoundTickets(IList<long> ticksOk, string[] TicksAll)
     {
-      List<string> notFoundTicks = new List<string>();
+      List<int> notFoundTicks = new List<int>();
 
-      foreach (string tick in TicksAll)
+      for (int _idx = 0; _idx < TicksAll.Length; _idx++)
       {
+        string tick = TicksAll[_idx];
         try
         {
+          if (tick.Split(',')[0].Trim().ToUpper() == "TOTAL")
+          {
+            continue;
+          }
           long ticket = Convert.ToInt64(tick.Substring(tick.IndexOf(",") + 1));
           bool isFound = false;
 
@@ -586,7 +588,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
 
           if (!isFound)
           {
-            notFoundTicks.Add(tick);
+            notFoundTicks.Add(_idx);
           }
         }
         catch
@@ -950,6 +952,8 @@ namespace Bralavia.Business.Cage.Domain.Entities
       catch (Exception _ex)
       {
         Log.Exception(_ex);
+
+        return false;
       }
 
       return true;

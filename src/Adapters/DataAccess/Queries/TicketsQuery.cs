@@ -37,7 +37,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
             StringBuilder _sb = new StringBuilder();
 
             _sb.AppendLine("SELECT   TI_TICKET_ID                                        AS TICKET_ID        ");
-            _sb.AppendLine("       , dbo.DecryptTicketNumber(TI_VALIDATION_NUMBER)       AS TICKET_NUMBER    ");
+            _sb.AppendLine("       , CAST(dbo.DecryptTicketNumber(TI_VALIDATION_NUMBER) AS BIGINT) AS TICKET_NUMBER ");
             _sb.AppendLine("       , TI_AMOUNT                                           AS TICKET_AMOUNT    ");
             _sb.AppendLine("       , ISNULL(TI_COLLECTED_MONEY_COLLECTION, 0)            AS TICKET_COLLECTED ");
             _sb.AppendLine("       , TI_TYPE_ID                                                              ");

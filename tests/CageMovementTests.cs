@@ -94,7 +94,8 @@ namespace Bralavia.Business.Cage.Tests
 
       Assert.Equal(1001, _table.Rows[0]["TYPE"]);
       Stubs.SqlRequest _request = Sent("CGM_CAGE_SESSION_ID = @CageSessionId");
-      Assert.Contains("CGM_RELATED_MOVEMENT_ID = @pCageMovementId", _request.Text);
+      // Own and related movements alike stay under the type and cage session filters.
+      Assert.Contains("AND ( CGM_MOVEMENT_ID = @pCageMovementId OR CGM_RELATED_MOVEMENT_ID = @pCageMovementId )", _request.Text);
       Assert.Equal("MXN", _request["@pDefaultIsoCode"]);
       Assert.Equal((int)CageOperationType.FromGamingTable, _request["@pOperationType"]);
       Assert.Equal(900L, _request["@pCageMovementId"]);
@@ -161,6 +162,8 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(2, _requests.Count);
       Assert.Equal(-3m, _requests[1]["@pQuantity"]);
       Assert.Equal((int)CageCurrencyType.Bill, _requests[1]["@pCurrencyType"]);
+      // The existence check locks its keys, so two callers can't both insert the same row.
+      Assert.Contains("FROM   CAGE_STOCK WITH (UPDLOCK, HOLDLOCK)", _requests[1].Text);
     }
   }
 }

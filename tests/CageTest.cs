@@ -39,6 +39,22 @@ namespace Bralavia.Business.Cage.Tests
             .When("@pGroupKey", Group).When("@pSubjectKey", Subject);
     }
 
+    /// <summary>
+    /// Terminals 5 (EGM-5, floor F-5, stacker 77) and 6 (EGM-6) in MXN. The library keeps this list
+    /// for five minutes across instances, so every test gives the same one.
+    /// </summary>
+    protected void RegisterTerminals()
+    {
+      Server.Register("FROM    TERMINALS_LAST_CHANGED", Table(new[] { "TERMINAL_ID", "FLOOR_ID", "BASE_NAME", "EXTERNAL_ID", "STACKER_ID", "ISO_CODE" },
+        new object[] { 5, "F-5", "EGM-5", "X5", 77L, "MXN" }, new object[] { 6, null, "EGM-6", "X6", null, "MXN" }));
+    }
+
+    /// <summary>Sql with each run of white space as one space.</summary>
+    protected static string Flat(string Sql)
+    {
+      return System.Text.RegularExpressions.Regex.Replace(Sql, @"\s+", " ");
+    }
+
     /// <summary>The one request that holds Fragment.</summary>
     protected SqlRequest Sent(string Fragment)
     {

@@ -133,6 +133,15 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Contains("CGC_DENOMINATION <> @pCageBankCardCode", _gaming_tables);
       Assert.DoesNotContain("CGC_DENOMINATION <> @pCageTicketCode", _gaming_tables);
       Assert.DoesNotContain("CHS_ALLOWED = 1", _gaming_tables);
+
+      // The ticket row of a session and the negative rows of a cashier stay under the
+      // visibility, ISO code and ticket filters.
+      Control.CurrencyInteractor.GetCurrencyDataCurrenciesUnionChips("MXN", ShowDenominationsMode.AllDenominations, CageOperationType.FromTerminal_ToCashier_Session, out _table, true, "USD");
+      Control.CurrencyInteractor.GetCurrencyDataCurrenciesUnionChips("MXN", ShowDenominationsMode.AllDenominations, CageOperationType.FromCashier_ToCashier, out _table, false, "USD");
+      Assert.Contains("AND ( CGC_DENOMINATION IN (@pCageCoinsCode, @pCageBankCardCode, @pCageCheckCode, @pCageCard2GoCode) "
+                      + "OR CGC_DENOMINATION = @pCageTicketCode AND CGC_ISO_CODE = @pDefaultIsoCode )", Flat(Server.Requests[7].Text));
+      Assert.Contains("OR (CGC_ISO_CODE = @pDefaultIsoCode AND CGC_DENOMINATION < 0 AND CGC_CAGE_VISIBLE = 1 AND CGC_ISO_CODE = @pIsoCode "
+                      + "AND CGC_DENOMINATION <> @pCageTicketCode AND CGC_DENOMINATION <> @pCageCreditLines )", Flat(Server.Requests[10].Text));
     }
 
     [Fact]

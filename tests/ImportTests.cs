@@ -30,18 +30,20 @@ namespace Bralavia.Business.Cage.Tests
     }
 
     /// <summary>
-    /// Imports File1 and File2 in Currency through the configured Cummins importer (machines named
-    /// by terminal, bills of 20, 50 and 100, dual-currency bills of 1, 5, 10 and 20); tickets
-    /// 123456 and 654321 are stored. Gives all that was raised, up to the soft counts.
+    /// Imports File1 and File2 in Currency through the configured Cummins importer (file format
+    /// Format, machines named by terminal, bills of 20, 50 and 100, dual-currency bills of 1, 5, 10
+    /// and 20); tickets 123456 and 654321 are stored. Gives all that was raised, up to the soft
+    /// counts.
     /// </summary>
-    private List<IImported> Import(string File1, string File2, string Currency = "MXN", bool UseExpectedInfo = false)
+    private List<IImported> Import(string File1, string File2, string Currency = "MXN", bool UseExpectedInfo = false, SoftCountImportFormat Format = SoftCountImportFormat.Default)
     {
+      string _format = "Format" + ((int)Format).ToString("000");
       GeneralParam("RegionalOptions", "CurrencyISOCode", "MXN");
-      GeneralParam("SoftCount", "Import.Format", "1");
-      GeneralParam("SoftCount", "Format001.Type", ((int)Bralavia.Constants.Legacy.ImportInfo.SoftCountImportType.Cummins).ToString());
-      GeneralParam("SoftCount", "Format001.Identifier", ((int)ImportId.TerminalName).ToString());
-      GeneralParam("SoftCount", "Format001.Denominations", "20;50;100");
-      GeneralParam("SoftCount", "Format001.DualCurrencyDenominations", "1;5;10;20");
+      GeneralParam("SoftCount", "Import.Format", ((int)Format).ToString());
+      GeneralParam("SoftCount", _format + ".Type", ((int)Bralavia.Constants.Legacy.ImportInfo.SoftCountImportType.Cummins).ToString());
+      GeneralParam("SoftCount", _format + ".Identifier", ((int)ImportId.TerminalName).ToString());
+      GeneralParam("SoftCount", _format + ".Denominations", "20;50;100");
+      GeneralParam("SoftCount", _format + ".DualCurrencyDenominations", "1;5;10;20");
       Server.Register("AS TICKETNUMBER", Stubs.SqlServerStandIn.Table(new[] { "TICKETNUMBER", "ID", "CURRENCY", "AMOUNT" },
         new object[] { 123456L, 7001L, "MXN", 25m }, new object[] { 654321L, 7002L, "MXN", 10m }));
       Server.Register("from tickets where ti_validation_number in", Table(new[] { "NUMBER" }, new object[] { 123456L }, new object[] { 654321L }));
@@ -113,6 +115,29 @@ namespace Bralavia.Business.Cage.Tests
 
       Assert.Contains(_received.OfType<ImportedError>(), _e => _e.Line == 1 && _e.Error == "STR_SOFT_COUNT_CURRENCY_PARSER_ERROR");
       Assert.Empty(_received.OfType<ImportedSoftCounts>().Single().GetSoftCountIds());
+    }
+
+    [Fact]
+    public void ReportsShortCurrencyLineOfCD8FileAndImportsTheRest()
+    {
+      List<IImported> _received = Import(LinesFile("1,2026-12-03,MXN,BILL,0,EGM-5,10,3,3", ""), null, Format: SoftCountImportFormat.CD8);
+
+      Assert.Contains(_received.OfType<ImportedError>(), _e => _e.Line == 2 && _e.Error == "STR_SOFT_COUNT_FILE_VALIDATION_ERROR");
+      SoftCount _egm5;
+      Assert.True(_received.OfType<ImportedSoftCounts>().Single().GetSoftCount("EGM-5", out _egm5));
+      Assert.Equal(new long[] { 10, 3, 3 }, _egm5.m_bills_list.Select(_b => _b.Count));
+    }
+
+    [Fact]
+    public void RefusesMachineOfNoTerminalUnderDualCurrency()
+    {
+      GeneralParam("FloorDualCurrency", "Enabled", "1");
+      RegisterTerminals();
+
+      List<IImported> _received = Import(LinesFile("EGM-5,200,150,300", "EGM-9,20,50,100"), null);
+
+      Assert.Contains(_received.OfType<ImportedError>(), _e => _e.Line == 2 && _e.Error == "STR_SOFT_COUNT_TERMINAL_CURRENCY_ERROR");
+      Assert.Equal(new[] { "EGM-5" }, _received.OfType<ImportedSoftCounts>().Single().GetSoftCountIds());
     }
 
     [Fact]

@@ -211,6 +211,14 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(300m, _request["@pBillAmount"]);
       Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.CLOSED_BALANCED, _request["@pNewStatus"]);
       Assert.Equal(7, _request["@pUserId"]);
+
+      // A complete partial collection keeping both halves of two files writes no empty UPDATE.
+      _collections.Rows[1]["NEW_STATUS"] = (int)TITO_MONEY_COLLECTION_STATUS.CLOSED_BALANCED;
+      using (DB_TRX _db_trx = new DB_TRX())
+      {
+        Assert.True(((Bralavia.Business.Cage.UseCases.Interactors.MoneyCollectionInteractor)Control.MoneyCollectionInteractor).UpdateMoneyCollections(_collections, PartialCollectionType.PARTIAL_BOTH, PartialCollectionType.BOTH, 5, 6, 7, _db_trx.SqlTransaction));
+      }
+      Assert.DoesNotContain("SET WHERE", Flat(Server.RequestsWith("SET   MC_USER_ID = @pUserId")[1].Text));
     }
   }
 }

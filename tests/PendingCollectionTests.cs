@@ -2,7 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using Bralavia.Business.Cage.Domain.Dtos;
+using Bralavia.Business.Cage.UseCases.Interactors;
 using Bralavia.Constants.Legacy.Cages;
+using Bralavia.Database;
 using Bralavia.Enums;
 using WELVOLIA.Common;
 using Xunit;
@@ -37,8 +39,8 @@ namespace Bralavia.Business.Cage.Tests
         new object[] { 2, null, null, 100m, 3, null, null, null, null, null, null, null, null, null }));
       Server.Register("Select   CGC_ISO_CODE As ISO_CODE", Table(
         new[] { "ISO_CODE", "DENOMINATION", "TYPE", "COLOR", "CHIP_SET_NAME", "NAME", "DRAWING", "CHIP_ID", "CHIP_SET_ID", "N" },
-        new object[] { "MXN", 100m, 0, "", "", "", "", 0L, 0L, 0 },
-        new object[] { "MXN", -200m, 99, "", "", "", "", 0L, 0L, 0 }));
+        new object[] { "MXN", 100m, 0, 0, "", "", "", 0L, 0L, 0 },
+        new object[] { "MXN", -200m, 99, 0, "", "", "", 0L, 0L, 0 }));
       Server.Register("CGS_CLOSE_DATETIME IS NULL AND", Table(new[] { "CGS_CAGE_SESSION_ID" }, new object[] { 12L }));
       Server.RegisterRows("UPDATE    CAGE_MOVEMENTS", 1);
       Server.RegisterRows("INSERT INTO   MONEY_COLLECTION_DETAILS", 1);
@@ -79,6 +81,44 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Equal(42L, Sent("UPDATE CASHIER_SESSIONS SET CS_STATUS")["@pSessionId"]);
       Assert.Equal(25m, Sent("INSERT INTO CAGE_CONCEPT_MOVEMENT_DETAIL")["@pAmount"]);
       Assert.Single(Server.Requests, _r => _r.Text == "COMMIT TRANSACTION");
+    }
+
+    [Fact]
+    public void ConsolidatesCountedDenominationIntoCageStock()
+    {
+      RegisterStacker(0);
+      Server.RegisterRows("UPDATE CAGE_STOCK", 1);
+      CageMovementInteractor _interactor = (CageMovementInteractor)Control.CageMovementInteractor;
+
+      using (DB_TRX _db_trx = new DB_TRX())
+      {
+        DataTable _currencies;
+        Assert.True(_interactor.InitCurrencyData(_db_trx.SqlTransaction, string.Empty, CageOperationType.FromTerminal, out _currencies));
+        // Three bills of 100 counted, with no cashier quantity.
+        _currencies.Rows[0][(int)DataTableFields.Quantity] = 3;
+        _currencies.Rows[0][(int)DataTableFields.Total] = 300m;
+        Assert.True(_interactor.DataAccessManager.CageMovementRepository.UpdateCageStock(_currencies, CageOperationType.FromTerminal, _db_trx.SqlTransaction, null));
+      }
+
+      Stubs.SqlRequest _stock = Sent("UPDATE CAGE_STOCK");
+      Assert.Equal(100m, _stock["@pDenomination"]);
+      Assert.Equal(-3m, _stock["@pQuantity"]);
+    }
+
+    [Fact]
+    public void ListsCashierCurrencyRowsUnderTheirFilters()
+    {
+      RegisterStacker(0);
+
+      using (DB_TRX _db_trx = new DB_TRX())
+      {
+        DataTable _currencies;
+        Assert.True(((CageMovementInteractor)Control.CageMovementInteractor).InitCurrencyData(_db_trx.SqlTransaction, "USD", CageOperationType.FromCashier, out _currencies));
+      }
+
+      // The negative rows of the national currency stay under the visibility and ISO code filters.
+      Assert.Contains("OR ( CGC_ISO_CODE = 'MXN' AND CGC_DENOMINATION < 0 AND CGC_CAGE_VISIBLE = 1 AND CGC_ISO_CODE = 'USD' AND",
+                      Flat(Sent("Select   CGC_ISO_CODE As ISO_CODE").Text));
     }
 
     [Fact]

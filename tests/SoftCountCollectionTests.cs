@@ -41,6 +41,7 @@ namespace Bralavia.Business.Cage.Tests
       DataTable _details = null, _tables = null;
       Assert.True(Control.SoftCountInteractor.FillSoftCountMoneyCollectionDetail(31, new List<long> { 31 }, SoftCountDefinitions.COLLECTION_MODE.TOTAL, ref _details));
       Assert.True(Control.SoftCountInteractor.FillSoftCountMoneyCollectionDetail(0, new List<long> { 31 }, SoftCountDefinitions.COLLECTION_MODE.GAMING_TABLE, ref _tables));
+      Assert.True(Control.SoftCountInteractor.FillSoftCountMoneyCollectionDetail(31, new List<long>(), SoftCountDefinitions.COLLECTION_MODE.TOTAL, ref _details));
 
       Assert.Equal(3, _details.Rows[0]["EXPECTED_BILLS_DENOMINATION_QUANTITY"]);
       List<Stubs.SqlRequest> _requests = Server.RequestsWith("INTO   #TEMP_COLLECTION");
@@ -50,6 +51,8 @@ namespace Bralavia.Business.Cage.Tests
       Assert.Contains("MC_STATUS IN (@pStatus, @pStatus1, @pStatus2)", _requests[1].Text);
       Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.PENDING_TO_COLLECT, _requests[1]["@pStatus1"]);
       Assert.Equal((int)TITO_MONEY_COLLECTION_STATUS.PENDING_TO_COLLECT, _requests[1]["@pStatus2"]);
+      // One collection given by id alone reads only its own tickets.
+      Assert.Contains("WHERE   TICKETS.TI_MONEY_COLLECTION_ID IN (SELECT MC_COLLECTION_ID FROM #TEMP_COLLECTION)", _requests[2].Text);
     }
 
     [Fact]
@@ -70,7 +73,7 @@ namespace Bralavia.Business.Cage.Tests
       }
 
       Assert.Equal(2, _partial.Rows[0]["COLLECTED_BILLS_DENOMINATION_QUANTITY"]);
-      Assert.Equal(31, Sent("DECLARE   @HasCollected INT")["@pCollectionId"]);
+      Assert.Equal(31L, Sent("DECLARE   @HasCollected INT")["@pCollectionId"]);
       Assert.Equal("41", _row["COLLECTION_ID"].ToString());
       Assert.Equal("950", _row["CAGE_MOVEMENT_ID"].ToString());
       Stubs.SqlRequest _remaining = Sent("SELECT TOP 1 MC_COLLECTION_ID");
@@ -117,12 +120,12 @@ namespace Bralavia.Business.Cage.Tests
 
     /// <summary>
     /// A stored soft count 77 with stackers 77 and 99, merged through GetSoftCountCollections with
-    /// collection 31 (stacker 77) and collection 32 (stacker 88). A Stored partial type is the
-    /// half of collection 31 saved before (5.00 and 2 promotional non-redeemable tickets), which
-    /// stacker 77 of the file then targets.
+    /// collection 31 (stacker 77) and collection 32 (stacker 88, or Stacker32). A Stored partial
+    /// type is the half of collection 31 saved before (5.00 and 2 promotional non-redeemable
+    /// tickets), which stacker 77 of the file then targets.
     /// </summary>
     private DataTable Merge(out Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts, out List<long> _central, out ImportId _machine_id_type, out string _merged_field,
-                            bool CollectionGT = false, PartialCollectionType Stored = PartialCollectionType.NONE)
+                            bool CollectionGT = false, PartialCollectionType Stored = PartialCollectionType.NONE, long Stacker32 = 88)
     {
       Bralavia.Business.Cage.UseCases.Interfaces.IDataAccessManager _data_access = ((Bralavia.Business.Cage.UseCases.Interactors.SoftCountInteractor)Control.SoftCountInteractor).DataAccessManager;
       Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _file = new Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts(_data_access);
@@ -145,7 +148,7 @@ namespace Bralavia.Business.Cage.Tests
                        null, null, null, null, null, null, null, "MXN" }));
       DataTable _collections = MoneyCollections(
         new object[] { 31L, 77L, 5, 0, 0m, 0 },
-        new object[] { 32L, 88L, 6, 0, 0m, 0 });
+        new object[] { 32L, Stacker32, 6, 0, 0m, 0 });
       _collections.Rows[0]["EXPECTED_BILLS"] = 300m;
       _collections.Rows[0]["PARTIAL_TYPE"] = (int)Stored;
       if (Stored != PartialCollectionType.NONE)
@@ -220,11 +223,15 @@ namespace Bralavia.Business.Cage.Tests
     /// <summary>Collection 31 expects three 100 bills; the cage session 12 belongs to vault 4.</summary>
     private DataTable RegisterExpectedBills()
     {
-      DataTable _expected = Table(new[] { "TYPE", "DENOMINATION", "DENOMINATION_NUMERIC", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID" },
-        new object[] { (int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, "100", 100m, 3, 300m, 31L });
-      foreach (string _name in new[] { "TICKET_NUMBER", "TICKET_COLLECTED", "TICKET_ID", "CAGE_MOVEMENT_ID" }) _expected.Columns.Add(_name, typeof(long));
-      foreach (string _name in new[] { "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "COLLECTED_BILLS_DENOMINATION_QUANTITY", "COLLECTED_BILLS_TOTAL_AMOUNT", "STACKER_ID" }) _expected.Columns.Add(_name, typeof(int));
-      _expected.Columns.Add("TICKET_AMOUNT", typeof(decimal));
+      // The columns and types of the expected details query, in its order.
+      string[] _columns = { "TYPE", "TICKET_NUMBER", "TICKET_AMOUNT", "TICKET_VALIDATION_TYPE", "TICKET_STATUS", "DENOMINATION", "COLLECTED_BILLS_DENOMINATION_QUANTITY",
+                            "COLLECTED_BILLS_TOTAL_AMOUNT", "EXPECTED_BILLS_DENOMINATION_QUANTITY", "EXPECTED_BILLS_TOTAL_AMOUNT", "COLLECTION_ID", "STACKER_ID",
+                            "DENOMINATION_NUMERIC", "TICKET_COLLECTED", "TICKET_ID", "CAGE_MOVEMENT_ID", "COLLECTED_MODIFIED" };
+      Type[] _types = { typeof(int), typeof(long), typeof(decimal), typeof(int), typeof(int), typeof(string), typeof(int), typeof(int), typeof(int), typeof(decimal),
+                        typeof(long), typeof(int), typeof(decimal), typeof(long), typeof(long), typeof(long), typeof(int) };
+      DataTable _expected = new DataTable();
+      for (int _i = 0; _i < _columns.Length; _i++) _expected.Columns.Add(_columns[_i], _types[_i]);
+      _expected.Rows.Add((int)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL, null, null, null, null, "100", null, null, 3, 300m, 31L, null, 100m, null, null, null, 0);
       Server.Register("INTO   #TEMP_COLLECTION", _expected);
       Server.Register("FROM CAGE_SESSIONS WHERE CGS_CAGE_SESSION_ID", Table(new[] { "CGS_VAULT_ID" }, new object[] { 4 }));
       return _expected;
@@ -269,14 +276,17 @@ namespace Bralavia.Business.Cage.Tests
       return _expected;
     }
 
-    /// <summary>Collects collection 31 with the merged soft count, as the partial type Partial; commits when it succeeds.</summary>
+    /// <summary>
+    /// Collects collection 31, or the Collections given, with the merged soft count, as the partial
+    /// type Partial; commits when it succeeds.
+    /// </summary>
     private bool Collect(DataTable _merged, Bralavia.Business.Cage.Domain.Entities.ImportedSoftCounts _soft_counts, ImportId _machine_id_type, string _merged_field,
-                         PartialCollectionType Partial, out DataTable _ticket_errors)
+                         PartialCollectionType Partial, out DataTable _ticket_errors, List<long> Collections = null)
     {
       DataTable _discarded;
       using (DB_TRX _db_trx = new DB_TRX())
       {
-        if (!Control.SoftCountInteractor.CollectSoftCounts(ref _merged, ref _soft_counts, new List<long> { 31 }, 7, "jdoe", 12, out _ticket_errors, _db_trx,
+        if (!Control.SoftCountInteractor.CollectSoftCounts(ref _merged, ref _soft_counts, Collections ?? new List<long> { 31 }, 7, "jdoe", 12, out _ticket_errors, _db_trx,
                                                            Partial, PartialCollectionType.NONE, 0, 0, _machine_id_type, _merged_field,
                                                            SoftCountDefinitions.COLLECTION_MODE.TOTAL, out _discarded, new DateTime(2026, 12, 3), false))
         {
@@ -347,7 +357,8 @@ namespace Bralavia.Business.Cage.Tests
       List<long> _central;
       ImportId _machine_id_type;
       string _merged_field;
-      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field);
+      // Collection 32 has the file of stacker 99 and is collected first.
+      DataTable _merged = Merge(out _soft_counts, out _central, out _machine_id_type, out _merged_field, false, PartialCollectionType.NONE, 99);
       GeneralParam("TITO", "DiscardTicket.Collection", "1");
       // Ticket 7001 of collection 31 was already collected by collection 30.
       DataRow _ticket = RegisterCollect(PartialCollectionType.NONE).Rows.Add();
@@ -358,10 +369,18 @@ namespace Bralavia.Business.Cage.Tests
       _ticket["TICKET_AMOUNT"] = 25m;
       _ticket["TICKET_COLLECTED"] = 30L;
       _ticket["TICKET_ID"] = 7001L;
+      _ticket["COLLECTED_MODIFIED"] = 0;
+      Server.Register("ISNULL( CGM_STATUS, -1)", Table(new[] { "MC_COLLECTION_ID", "CGM_MOVEMENT_ID", "MC_CASHIER_SESSION_ID", "MC_TERMINAL_ID", "CGM_STATUS", "NEW_STATUS" },
+        new object[] { 31L, 900L, 42L, 5, (int)Bralavia.Enums.CAGE_MOVEMENT_STATUS.PENDING, -1 }, new object[] { 32L, 901L, 43L, 6, (int)Bralavia.Enums.CAGE_MOVEMENT_STATUS.PENDING, -1 }));
+      Server.Register("AS AMOUNT_TO_DEPOSIT", Table(new[] { "SESSION_ID", "TERMINAL_ID", "USER_TYPE", "COLLECTION_ID", "AMOUNT_TO_DEPOSIT", "COLLECTED_BILL_AMOUNT", "COLLECTED_TICKET_AMOUNT" },
+        new object[] { 42L, 5, (short)Bralavia.Enums.GU_USER_TYPE.USER, 31L, 0m, 0m, 0m }, new object[] { 43L, 6, (short)Bralavia.Enums.GU_USER_TYPE.USER, 32L, 0m, 0m, 0m }));
 
       DataTable _ticket_errors;
-      Assert.False(Collect(_merged, _soft_counts, _machine_id_type, _merged_field, PartialCollectionType.NONE, out _ticket_errors));
-      Assert.Equal(7001L, Sent("SOFT_COUNT_DISCARDED_TICKETS")["@pTicketId"]);
+      Assert.False(Collect(_merged, _soft_counts, _machine_id_type, _merged_field, PartialCollectionType.NONE, out _ticket_errors, new List<long> { 32, 31 }));
+      Stubs.SqlRequest _discarded = Sent("SOFT_COUNT_DISCARDED_TICKETS");
+      Assert.Equal(7001L, _discarded["@pTicketId"]);
+      // Recorded against its own collection, not the first of the list.
+      Assert.Equal(31L, _discarded["@pMoneyCollectionId"]);
     }
 
     [Fact]

@@ -59,6 +59,9 @@ namespace Bralavia.Business.Cage.Tests
       Stubs.SqlRequest _pending = Server.RequestsWith("SET   SC_STATUS = @pNewStatus")[0];
       Assert.Equal((int)SoftCountStatus.Pending, _pending["@pNewStatus"]);
       Assert.Equal((int)SoftCountStatus.Unknown, _pending["@pPreviousStatus"]);
+      // A cash-and-tickets count with one file missing moves to pending too, as of unknown type.
+      Assert.Contains("SET SC_PARTIAL_TYPE = @pPartialUnknown , SC_STATUS = @pNewStatus WHERE SC_ID = @pIdSoftCount AND SC_STATUS = @pPreviousStatus",
+                      Flat(_pending.Text));
       Assert.Single(Server.Requests, _r => _r.Text == "COMMIT TRANSACTION");
     }
 
@@ -178,8 +181,7 @@ namespace Bralavia.Business.Cage.Tests
     [Fact]
     public void FindsTerminalsGamingTablesAndOneTerminal()
     {
-      Server.Register("FROM    TERMINALS_LAST_CHANGED", Table(new[] { "TERMINAL_ID", "FLOOR_ID", "BASE_NAME", "EXTERNAL_ID", "STACKER_ID", "ISO_CODE" },
-        new object[] { 5, "F-5", "EGM-5", "X5", 77L, "MXN" }, new object[] { 6, null, "EGM-6", "X6", null, "MXN" }));
+      RegisterTerminals();
       Server.Register("FROM      GAMING_TABLES", Table(new[] { "GAMING_TABLE_ID", "FLOOR_ID", "NAME", "ISO_CODE", "TABLE_CODE" }, new object[] { 3, "GT-3", "Blackjack 3", "MXN", "BJ3" }));
 
       DataTable _terminals = null, _tables = null;

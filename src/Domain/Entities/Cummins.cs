@@ -325,23 +325,22 @@ namespace Bralavia.Business.Cage.Domain.Entities
         for (int _x = 0; _x < Data.Rows.Count; _x++)
         {
           _can_write = true;
-          
+          String _line = String.Empty;
           _row_num++;
           for (int _head = 0; _head <= Data.Columns.Count - 1; _head++)
           {
-            // A row stops at its first empty cell without a line break, so any text already
-            // written for that row runs into the next row's output.
+            // A row with an empty cell is left out whole.
             if (Data.Rows[_x][_head].ToString() == string.Empty)
             {
               _can_write = false;
               break;
             }
-            _sw.Write(Data.Rows[_x][_head].ToString());
+            _line += Data.Rows[_x][_head].ToString();
             if (_head != Data.Columns.Count - 1)
-              _sw.Write(",");
+              _line += ",";
           }
           if (_can_write)
-            _sw.WriteLine();
+            _sw.WriteLine(_line);
         }
       }
     }
@@ -644,32 +643,35 @@ namespace Bralavia.Business.Cage.Domain.Entities
     }
 
     /// <summary>
-    /// All terminals are loaded on every call and filtered by the configured identifier type.
-    /// Indexing [0] throws when no terminal matches, and machineId is placed inside quotes in the
-    /// filter expression.
+    /// All terminals are loaded on every call and filtered by the configured identifier type, with
+    /// machineId quoted as a literal of the filter expression. A machine that matches no terminal
+    /// gets an empty terminal, whose currency matches none.
     /// </summary>
     private TerminalInfo GetTerminalInfo(string machineId, DB_TRX dbTrx)
     {
       DataTable _terminals;
       m_data_access_manager.TerminalRepository.GetAllTerminals(dbTrx.SqlTransaction, out _terminals);
 
-      DataRow _terminalRow;
+      DataRow[] _terminalRows;
       switch (m_imported_id_type)
       {
         case FileCollection.ImportId.FloorId:
-          _terminalRow = _terminals.Select("FLOOR_ID = '" + machineId + "'")[0];
+          _terminalRows = _terminals.Select("FLOOR_ID = '" + machineId.Replace("'", "''") + "'");
           break;
         case FileCollection.ImportId.TerminalName:
-          _terminalRow = _terminals.Select("BASE_NAME = '" + machineId + "'")[0];
+          _terminalRows = _terminals.Select("BASE_NAME = '" + machineId.Replace("'", "''") + "'");
           break;
         default:
-          _terminalRow = _terminals.Select("STACKER_ID = '" + machineId + "'")[0];
+          _terminalRows = _terminals.Select("STACKER_ID = '" + machineId.Replace("'", "''") + "'");
           break;
       }
 
       var _terminalInfo = new TerminalInfo();
-      _terminalInfo.Name = _terminalRow["EXTERNAL_ID"].ToString();
-      _terminalInfo.CurrencyCode = _terminalRow["ISO_CODE"].ToString();
+      if (_terminalRows.Length > 0)
+      {
+        _terminalInfo.Name = _terminalRows[0]["EXTERNAL_ID"].ToString();
+        _terminalInfo.CurrencyCode = _terminalRows[0]["ISO_CODE"].ToString();
+      }
 
       return _terminalInfo;
     }
@@ -1100,7 +1102,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
 
           // CD8 lines must carry the configured regional currency ISO code in column 2 and "BILL"
           // in column 3. Only the first failing check is reported.
-          if (_items[2] != m_currency_iso_code && !_validation_failed)
+          if (!_validation_failed && _items[2] != m_currency_iso_code)
           {
             _error = new ImportedError();
             _error.Line = _idx + 1;
@@ -1109,7 +1111,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
             _validation_failed = true;
           }
 
-          if (_items[3].ToUpper() != BILL && !_validation_failed)
+          if (!_validation_failed && _items[3].ToUpper() != BILL)
           {
             _error = new ImportedError();
             _error.Line = _idx + 1;

@@ -993,7 +993,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                         _amount_to_update = 0;
                         try
                         {
-                            if (_row[(Int32)DataTableFields.Total] != DBNull.Value && String.IsNullOrEmpty(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false).ToString()))
+                            if (_row[(Int32)DataTableFields.Total] != DBNull.Value && !String.IsNullOrEmpty(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false).ToString()))
                             {
                                 _amount_to_update = (Decimal)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false);
                             }
@@ -1038,9 +1038,11 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                             cageConceptMovementDetails.Add(new CageConceptMovementDetail() { TotalAmount = _amount_to_update , CancelType = CageConceptMovementCancelType.Collect, ConceptId = 0, SourceTargetId = sourceTargetId, CurrencyType = _cageCurrencyType, ISOCode =  _isoCode });
                         }
 
+                        // The difference is read on its own, so an empty one leaves no amount.
+                        _amount_to_update = 0;
                         try
                         {
-                            if (_row[(Int32)DataTableFields.TotalDifference] != DBNull.Value && String.IsNullOrEmpty(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.TotalDifference], false).ToString()))
+                            if (_row[(Int32)DataTableFields.TotalDifference] != DBNull.Value && !String.IsNullOrEmpty(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.TotalDifference], false).ToString()))
                             {
                                 _amount_to_update = (Decimal)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.TotalDifference], false);
                             }

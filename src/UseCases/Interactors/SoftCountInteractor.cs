@@ -2350,8 +2350,8 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                             if (filterImportArray != null && filterImportArray.Length > 0)
                             {
                                 //If they are the same, we do not modify
-                                if (filterImportArray[0]["COLLECTED_BILLS_DENOMINATION_QUANTITY"] == row_cs["COLLECTED_BILLS_DENOMINATION_QUANTITY"]
-                                    && filterImportArray[0]["COLLECTED_BILLS_TOTAL_AMOUNT"] == row_cs["COLLECTED_BILLS_TOTAL_AMOUNT"])
+                                if (Equals(filterImportArray[0]["COLLECTED_BILLS_DENOMINATION_QUANTITY"], row_cs["COLLECTED_BILLS_DENOMINATION_QUANTITY"])
+                                    && Equals(filterImportArray[0]["COLLECTED_BILLS_TOTAL_AMOUNT"], row_cs["COLLECTED_BILLS_TOTAL_AMOUNT"]))
                                 {
                                     filterImportArray[0]["COLLECTED_MODIFIED"] = false;
                                 }
@@ -2913,11 +2913,11 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     foreach (DataRow _dr in DiscartedTickets.Select())
                     {
                         Int64 _mc = 0;
-                        if (SoftCountObject.m_money_collection != null && SoftCountObject.m_money_collection.Count > 0)
+                        if (!_dr.IsNull("COLLECTION_ID"))
                         {
-                            // Every discarded ticket is linked to the first money collection in
-                            // the list. If the list is empty it gets 0.
-                            _mc = SoftCountObject.m_money_collection[0];
+                            // Each discarded ticket is linked to the money collection of its own
+                            // detail row.
+                            _mc = Convert.ToInt64(_dr["COLLECTION_ID"]);
                         }
                         if (!InsertDiscartedTickets(_dr, SoftCountObject.m_imported_soft_count_id, _mc, _trx.SqlTransaction))
                         {

@@ -291,7 +291,7 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
               // - If the TITO TicketsCollection does not count the ticket, sum the amounts as real collected
               // - If the TITO TicketsCollection counts the ticket, sum the amount only if it was collected by the MoneyCollection
               if ((_money_collection_detail.ticketd_collected_money_collection == CageControl.NewMoneyCollection.money_collection_id)
-                  || GeneralParam.GetInt32("TITO", "Cashier.TicketsCollection") == (Int32)TITOCollectonFilterMode.NoCollectAnyTickets)
+                  || GeneralParam.GetInt32("TITO", "TicketsCollection") == (Int32)TITOCollectonFilterMode.NoCollectAnyTickets)
               {
                 CageControl.NewMoneyCollection.real_ticket_count++;
                 CageControl.NewMoneyCollection.real_ticket_sum += _money_collection_detail.ticket_amount;

@@ -182,7 +182,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
 
       if (OperationType == CageOperationType.FromGamingTable)
       {
-        _sb.AppendLine("        AND   CGM_MOVEMENT_ID = @pCageMovementId OR CGM_RELATED_MOVEMENT_ID = @pCageMovementId                                                              ");
+        _sb.AppendLine("        AND ( CGM_MOVEMENT_ID = @pCageMovementId OR CGM_RELATED_MOVEMENT_ID = @pCageMovementId )                                                            ");
       }
 
       _sb.AppendLine("        AND   CGM_CAGE_SESSION_ID = @CageSessionId                                                                                                    ");
@@ -1059,8 +1059,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         {
           if (OperationType == CageOperationType.FromGamingTable)
           {
-            _sb1.AppendLine("  AND   CGC_DENOMINATION IN (" + Cage.COINS_CODE + "," + CageDenomination.CHIPS_ALTERNATIVE_AMOUNT.ToString() + "," + CageDenomination.BANK_CHECK.ToString() + "," + CageDenomination.TYPE_CASH.ToString() + ")");
-            _sb1.AppendLine("  OR CGC_DENOMINATION = " + Cage.TICKETS_CODE + " AND CGC_ISO_CODE = '" + EscapeSqlLiteral(GeneralParam.GetString("RegionalOptions", "CurrencyISOCode", "MXN")) + "'");
+            _sb1.AppendLine("  AND ( CGC_DENOMINATION IN (" + Cage.COINS_CODE + "," + CageDenomination.CHIPS_ALTERNATIVE_AMOUNT.ToString() + "," + CageDenomination.BANK_CHECK.ToString() + "," + CageDenomination.TYPE_CASH.ToString() + ")");
+            _sb1.AppendLine("  OR CGC_DENOMINATION = " + Cage.TICKETS_CODE + " AND CGC_ISO_CODE = '" + EscapeSqlLiteral(GeneralParam.GetString("RegionalOptions", "CurrencyISOCode", "MXN")) + "' )");
           }
           else
           {
@@ -1099,8 +1099,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         {
           if (OperationType == CageOperationType.FromGamingTable)
           {
-            _sb1.AppendLine("  AND   CGC_DENOMINATION IN (" + Cage.COINS_CODE + "," + CageDenomination.CHIPS_ALTERNATIVE_AMOUNT.ToString() + "," + CageDenomination.BANK_CHECK.ToString() + "," + CageDenomination.TYPE_CASH.ToString() + ")");
-            _sb1.AppendLine("  OR CGC_DENOMINATION = " + Cage.TICKETS_CODE + " AND CGC_ISO_CODE = '" + EscapeSqlLiteral(GeneralParam.GetString("RegionalOptions", "CurrencyISOCode", "MXN")) + "'");
+            _sb1.AppendLine("  AND ( CGC_DENOMINATION IN (" + Cage.COINS_CODE + "," + CageDenomination.CHIPS_ALTERNATIVE_AMOUNT.ToString() + "," + CageDenomination.BANK_CHECK.ToString() + "," + CageDenomination.TYPE_CASH.ToString() + ")");
+            _sb1.AppendLine("  OR CGC_DENOMINATION = " + Cage.TICKETS_CODE + " AND CGC_ISO_CODE = '" + EscapeSqlLiteral(GeneralParam.GetString("RegionalOptions", "CurrencyISOCode", "MXN")) + "' )");
           }
           else
           {
@@ -1110,10 +1110,21 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
 
         // Cashier and to-terminal operations also bring in the negative denominations of the
         // configured currency ISO code, except bank card, unless the mode is ForeignExchange.
+        // This OR sits beside every earlier AND, so the group repeats the visibility, ISO code
+        // and ticket filters that these rows must also pass.
         if (ShowDenominations != ShowDenominationsMode.ForeignExchange && (OperationType == CageOperationType.FromCashier || OperationType == CageOperationType.ToTerminal))
         {
           _sb1.AppendLine("   OR ( CGC_ISO_CODE = '" + EscapeSqlLiteral(GeneralParam.GetString("RegionalOptions", "CurrencyISOCode", "MXN")) + "'");
           _sb1.AppendLine("  AND   CGC_DENOMINATION < 0");
+          _sb1.AppendLine("  AND   CGC_CAGE_VISIBLE = 1");
+          if (!String.IsNullOrEmpty(IsoCode))
+          {
+            _sb1.AppendLine("  AND   CGC_ISO_CODE = '" + IsoCode + "'");
+          }
+          if (!WELVOLIA.Common.TITO.Utils.IsTitoMode())
+          {
+            _sb1.AppendLine("  AND   CGC_DENOMINATION <> " + Cage.TICKETS_CODE.ToString());
+          }
           _sb1.AppendLine("  AND   CGC_DENOMINATION <> " + CageDenomination.BANK_CARD + " )");
         }
       }

@@ -25,7 +25,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
             // The existence check and the update use the same four keys; changing one without the
             // other would update nothing or insert a second row.
             _sql.AppendLine(" IF EXISTS ( SELECT   1                                         ");
-            _sql.AppendLine("               FROM   CAGE_STOCK                                ");
+            _sql.AppendLine("               FROM   CAGE_STOCK WITH (UPDLOCK, HOLDLOCK)       ");
             _sql.AppendLine("              WHERE   CGS_ISO_CODE       = @pIsoCode            ");
             _sql.AppendLine("                AND   CGS_DENOMINATION       = @pDenomination   ");
             _sql.AppendLine("                AND   CGS_CAGE_CURRENCY_TYPE = @pCurrencyType   ");
@@ -40,8 +40,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
             _sql.AppendLine("     AND  CGS_VAULT_ID = @pVaultId                              ");
             // When no row matches, a new row is created with @pQuantity as its starting quantity.
             _sql.AppendLine(" ELSE                                                           ");           
-            // The check and the insert run as separate statements, so two callers at once can both
-            // reach this branch.
+            // The check holds its key range locked until the transaction ends, so a second caller
+            // waits for this insert and then takes the UPDATE branch.
             _sql.AppendLine("     INSERT INTO   CAGE_STOCK                                   ");      
             _sql.AppendLine("                 ( CGS_ISO_CODE                                 ");  
             _sql.AppendLine("                 , CGS_DENOMINATION                             ");    

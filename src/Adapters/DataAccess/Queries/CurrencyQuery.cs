@@ -99,12 +99,10 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
                     // Sessión + Denominaciones permitidas/Todas
                     if (operationType.Equals(Cages.CageOperationType.FromTerminal_ToCashier_Session))
                     {
-                        _sb.AppendLine("       AND   CGC_DENOMINATION IN (@pCageCoinsCode, @pCageBankCardCode, @pCageCheckCode, @pCageCard2GoCode)            ");
-                        // SQL gives AND precedence over OR, so this OR branch escapes the
-                        // visibility, ISO code and ticket filters above: the default-currency
-                        // ticket row can match even when CGC_CAGE_VISIBLE is not 1 or another
-                        // @pIsoCode was asked for.
-                        _sb.AppendLine("        OR   CGC_DENOMINATION = @pCageTicketCode AND CGC_ISO_CODE = @pDefaultIsoCode                                  ");
+                        // The parentheses keep the default-currency ticket row under the
+                        // visibility, ISO code and ticket filters above.
+                        _sb.AppendLine("       AND ( CGC_DENOMINATION IN (@pCageCoinsCode, @pCageBankCardCode, @pCageCheckCode, @pCageCard2GoCode)            ");
+                        _sb.AppendLine("        OR   CGC_DENOMINATION = @pCageTicketCode AND CGC_ISO_CODE = @pDefaultIsoCode )                                ");
                     }
                     else
                     {
@@ -121,11 +119,19 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
                       Cages.CageOperationType.FromCashier_ToGamingTables |
                       Cages.CageOperationType.FromTerminal_ToCashier)) != 0))
             {
-                // This OR sits beside every earlier AND, so these negative rows skip the
-                // visibility and ISO code filters; the parentheses only group the three conditions
-                // inside the branch.
+                // This OR sits beside every earlier AND, so the group repeats the visibility, ISO
+                // code and ticket filters that these negative rows must also pass.
                 _sb.AppendLine("        OR   (CGC_ISO_CODE = @pDefaultIsoCode                            ");
                 _sb.AppendLine("       AND   CGC_DENOMINATION < 0                                        ");
+                _sb.AppendLine("       AND   CGC_CAGE_VISIBLE = 1                                        ");
+                if (!String.IsNullOrEmpty(isoCode))
+                {
+                    _sb.AppendLine("       AND   CGC_ISO_CODE = @pIsoCode                                    ");
+                }
+                if (!IsTitoMode)
+                {
+                    _sb.AppendLine("       AND   CGC_DENOMINATION <> @pCageTicketCode                        ");
+                }
                 _sb.AppendLine("       AND   CGC_DENOMINATION <> @pCageCreditLines )                     ");
             }
 

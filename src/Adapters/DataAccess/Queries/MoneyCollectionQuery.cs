@@ -324,11 +324,13 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
       _string_builder.AppendLine("    WHERE   MC_COLLECTION_ID = @pCollectionId                                                                        ");
       _string_builder.AppendLine("      AND   MC_STATUS = @pOldStatus                                                                                  ");
 
-      // The second UPDATE runs only once the partial collection counts as complete and partial
-      // import data is being kept. It goes after the main UPDATE, which has already moved the row
-      // to @pNewStatus, so its WHERE tests the id alone and not @pOldStatus.
+      // The second UPDATE runs only once the partial collection counts as complete, partial
+      // import data is being kept and a branch below has a SET clause to write. It goes after the
+      // main UPDATE, which has already moved the row to @pNewStatus, so its WHERE tests the id
+      // alone and not @pOldStatus.
       if (CollectionImport.PartialCollection.IsPartialCollectionComplete(PartialType)
-          && KeepingImportData != PartialCollectionType.NOT_PARTIAL)
+          && KeepingImportData != PartialCollectionType.NOT_PARTIAL
+          && (KeepingImportData == PartialCollectionType.PARTIAL_BOTH ? file1 == 0 || file2 == 0 : file1 != file2))
       {
         _string_builder.AppendLine(" UPDATE   MONEY_COLLECTIONS                                                                                        ");
         _string_builder.AppendLine("    SET                                                                                                            ");
@@ -336,8 +338,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         if (KeepingImportData == PartialCollectionType.PARTIAL_BOTH)
         {
           // With PARTIAL_BOTH, a zero file1 drops the ticket half of the import and a zero file2
-          // drops the bill half. The partial type is reset to the unknown value either way. If
-          // both are non-zero, no SET clause is written.
+          // drops the bill half. The partial type is reset to the unknown value either way.
           if (file1 == 0)
           {
             _string_builder.AppendLine("        MC_PARTIAL_TYPE = @pPartialCollectionTypeUnknown                                                         ");
@@ -357,7 +358,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         {
           // file1 and file2 are compared by size only. The larger one decides which half of the
           // import survives: file1 > file2 keeps tickets and clears bills, and file1 < file2 keeps
-          // cash and clears tickets. When they are equal, no branch adds a SET clause.
+          // cash and clears tickets.
           if (file1 > file2)
           {
             _string_builder.AppendLine("        MC_STATUS = CASE								                                                                     ");
@@ -563,9 +564,9 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
       _string_builder.AppendLine("       INTO   #TEMP_TICKETS                                                                             ");
       _string_builder.AppendLine("       FROM   TICKETS                                                                                   ");
 
-      // When MoneyCollections is empty, no WHERE is added and #TEMP_TICKETS receives every ticket
-      // row. Only the list's count is checked; its ids are never used.
-      if (MoneyCollections.Count > 0)
+      // Tickets are kept to the collections in #TEMP_COLLECTION. Only when there is neither a
+      // single id nor a list is no WHERE added, and #TEMP_TICKETS receives every ticket row.
+      if (MoneyCollectionId > 0 || MoneyCollections.Count > 0)
       {
         _string_builder.AppendLine("    WHERE   TICKETS.TI_MONEY_COLLECTION_ID IN (SELECT MC_COLLECTION_ID FROM #TEMP_COLLECTION)         ");
         _string_builder.AppendLine("       OR   TICKETS.TI_COLLECTED_MONEY_COLLECTION IN (SELECT  MC_COLLECTION_ID FROM #TEMP_COLLECTION) ");

@@ -100,13 +100,14 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
 
          sb.AppendLine("    IF @PARTIALUNKNOWN = 1                                 ");
          sb.AppendLine("    BEGIN                                                  ");
-         // While the second file is missing, only the partial type is swapped to @pPartialUnknown
-         // and the status is left alone. The guard requires the row to already hold @pNewStatus,
-         // so a count that is not yet in the new status is not touched here.
+         // While the second file is missing, the count moves from @pPreviousStatus to
+         // @pNewStatus and its partial type is swapped to @pPartialUnknown until the other file
+         // arrives.
          sb.AppendLine("     UPDATE   SOFT_COUNTS                                  ");
          sb.AppendLine("        SET   SC_PARTIAL_TYPE = @pPartialUnknown           ");
+         sb.AppendLine("            , SC_STATUS = @pNewStatus                      ");
          sb.AppendLine("      WHERE   SC_ID = @pIdSoftCount                        ");
-         sb.AppendLine("        AND   SC_STATUS = @pNewStatus                      ");
+         sb.AppendLine("        AND   SC_STATUS = @pPreviousStatus                 ");
          sb.AppendLine("        AND   SC_PARTIAL_TYPE = @pPartialCashNTickets      ");
          sb.AppendLine("        AND ( ISNULL(SC_FILE1_ID, 0) = 0                   ");
          sb.AppendLine("         OR   ISNULL(SC_FILE2_ID, 0) = 0 )                 ");

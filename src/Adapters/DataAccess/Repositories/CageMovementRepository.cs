@@ -426,7 +426,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     // pinned to the OPEN collection status.
                     if (CommonCashierInformation.IsSessionFromApi)
                     {
-                        _sql_cmd.Parameters.Add("@pStatus", SqlDbType.Bit).Value = Status;
+                        _sql_cmd.Parameters.Add("@pStatus", SqlDbType.Int).Value = Status;
                     }
                     else
                     {
@@ -734,7 +734,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         _sql_cmd.Parameters.Add("@pName", SqlDbType.NVarChar, 50).Value = _row[5].ToString();
                         _sql_cmd.Parameters.Add("@pDrawing", SqlDbType.NVarChar, 50).Value = _row[6].ToString();
                         // A chip id of 0 or less is stored as NULL.
-                        _sql_cmd.Parameters.Add("@pChipId", SqlDbType.BigInt).Value = ((Int32)_row[7]) > 0 ? _row[7] : DBNull.Value;
+                        _sql_cmd.Parameters.Add("@pChipId", SqlDbType.BigInt).Value = Convert.ToInt64(_row[7]) > 0 ? _row[7] : DBNull.Value;
 
                         // Bill rows are stored with currency type 0. Every other type is stored
                         // with its own value.
@@ -752,7 +752,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         if (OperationType == CageOperationType.ToGamingTables && closingStocks != null)
                         {
                             _new_quantity = GetQuantity(_row);
-                            _new_cashier_quantity = (decimal)GetRowValue((_row[13]));
+                            _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[13]));
 
                         }
                         else
@@ -760,15 +760,15 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                             // Negative denominations, except -200, read their quantities from
                             // columns 11 and 14 instead of 10 and 13. The same test decides the
                             // write-back further down.
-                            if ((int)_row[1] < 0 && (int)_row[1] != -200)
+                            if ((decimal)_row[1] < 0 && (decimal)_row[1] != -200)
                             {
-                                _new_quantity = (decimal)GetRowValue((_row[11]));
-                                _new_cashier_quantity = (decimal)GetRowValue(_row[14]);
+                                _new_quantity = Convert.ToDecimal(GetRowValue(_row[11]));
+                                _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[14]));
                             }
                             else
                             {
-                                _new_quantity = (decimal)GetRowValue((_row[10]));
-                                _new_cashier_quantity = (decimal)GetRowValue(_row[13]);
+                                _new_quantity = Convert.ToDecimal(GetRowValue(_row[10]));
+                                _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[13]));
                             }
                         }
 
@@ -833,7 +833,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         // This lets the caller see the value that was used.
                         if (OperationType == CageOperationType.ToTerminal && !_is_main_cashier_session)
                         {
-                            if ((int)_row[1] < 0 && (int)_row[1] != -200)
+                            if ((decimal)_row[1] < 0 && (decimal)_row[1] != -200)
                             {
                                 _row[14] = _new_quantity;
                             }
@@ -1118,8 +1118,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         /// </summary>
         private decimal GetQuantity(DataRow Row)
         {
-            decimal _initial_stock = (decimal)GetRowValue((Row[10]));
-            decimal _final_stock = (decimal)GetRowValue((Row[15]));
+            decimal _initial_stock = Convert.ToDecimal(GetRowValue(Row[10]));
+            decimal _final_stock = Convert.ToDecimal(GetRowValue(Row[15]));
 
             if (_final_stock < _initial_stock)
             {

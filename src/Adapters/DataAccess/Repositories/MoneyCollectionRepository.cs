@@ -390,9 +390,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
       {
         using (SqlCommand _sql_cmd = new SqlCommand(Queries.GetSqlCollectedMoneyCollectionDetails(CollectionId, KeepingImportData), trx.Connection, trx))
         {
-          // The id is sent as Int, while the parameter is Int64, so an id outside the Int32 range
-          // fails when the command runs.
-          _sql_cmd.Parameters.Add("@pCollectionId", SqlDbType.Int).Value = CollectionId;
+          _sql_cmd.Parameters.Add("@pCollectionId", SqlDbType.BigInt).Value = CollectionId;
 
           using (SqlDataAdapter _da = new SqlDataAdapter(_sql_cmd))
           {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Jobs 1 to 5 and 7 to 9: cage movements, their details and the cage stock.</summary>
+  /// <summary>Cage movements, their details and the cage stock.</summary>
   public class CageMovementTests : CageTest
   {
     [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Jobs 10 to 16 and 34 to 36: cashier movements and sessions, currencies, terminals, users, venues.</summary>
+  /// <summary>Cashier movements and sessions, currencies, terminals, users, venues.</summary>
   public class CashierCurrencyTerminalTests : CageTest
   {
     [Fact]

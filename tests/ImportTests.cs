@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Job 38: importing the currency and ticket files of a soft count.</summary>
+  /// <summary>Importing the currency and ticket files of a soft count.</summary>
   public class ImportTests : CageTest
   {
     private static string DataFile(string Name)

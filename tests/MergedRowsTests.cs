@@ -10,7 +10,7 @@ using STATUS = Bralavia.Constants.Legacy.SoftCountDefinitions.STATUS_DATA_CENTRA
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Job 29: work on the rows that merge soft count files with money collections.</summary>
+  /// <summary>Work on the rows that merge soft count files with money collections.</summary>
   public class MergedRowsTests : CageTest
   {
     private static readonly string[] COLUMNS = { "IMPORT_INDEX", "COLLECTION_ID", "STACKER_ID", "BASE_NAME", "FLOOR_ID", "TERMINAL_ID", "TE_ISO_CODE",

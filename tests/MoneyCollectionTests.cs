@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Jobs 17 to 24: money collections.</summary>
+  /// <summary>Money collections.</summary>
   public class MoneyCollectionTests : CageTest
   {
     /// <summary>The row GetSqlGetMoneyCollection returns, by position.</summary>

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Job 6: collecting a terminal's pending stacker.</summary>
+  /// <summary>Collecting a terminal's pending stacker.</summary>
   public class PendingCollectionTests : CageTest
   {
     private const long TERMINAL_ID = 5;

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Job 37: which grid columns a cage screen shows.</summary>
+  /// <summary>Which grid columns a cage screen shows.</summary>
   public class ScreenActionsTests
   {
     [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Job 28: the money collections a soft count is merged with.</summary>
+  /// <summary>The money collections a soft count is merged with.</summary>
   public class SoftCountCollectionTests : CageTest
   {
     [Fact]

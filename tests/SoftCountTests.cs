@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Bralavia.Business.Cage.Tests
 {
-  /// <summary>Jobs 25 to 27, 31 to 33 and 39: soft count status, storage, terminals, tickets.</summary>
+  /// <summary>Soft count status, storage, terminals, tickets.</summary>
   public class SoftCountTests : CageTest
   {
     private const string VALIDATE = "TI_VALIDATION_NUMBER IN (SELECT N FROM (VALUES";

@@ -57,7 +57,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
         #region " Public Methods "
         public bool GetCageMovementFromMoneyCollectionId(long moneyCollectionId, SqlTransaction trx, out long cageMovementId)
         {
-            return DataAccessManager.CageMovementRepository.GetCageMovementFromMoneyCollectioId(moneyCollectionId, trx, out cageMovementId);
+            return DataAccessManager.CageMovementRepository.GetCageMovementFromMoneyCollectionId(moneyCollectionId, trx, out cageMovementId);
         }
 
         public bool GetCageMovementFromMoneyCollectionIds(List<long> moneyCollectionIds, out DataTable cageMovements, SqlTransaction trx)

@@ -557,7 +557,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
             return false;
         }
 
-        private Boolean InsertDiscartedTickets(DataRow DataRow, Int64 SoftCountId, Int64 MoneyCollectionId, SqlTransaction Trx)
+        private Boolean InsertDiscardedTickets(DataRow DataRow, Int64 SoftCountId, Int64 MoneyCollectionId, SqlTransaction Trx)
         {
             Int64 _ticket_id;
 
@@ -565,7 +565,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
             {
                 if (Int64.TryParse(DataRow["TICKET_ID"].ToString(), out _ticket_id))
                 {
-                    return DataAccessManager.TicketsRepository.InsertDiscartedTickets(_ticket_id, SoftCountId, MoneyCollectionId, Trx);
+                    return DataAccessManager.TicketsRepository.InsertDiscardedTickets(_ticket_id, SoftCountId, MoneyCollectionId, Trx);
                 }
 
 
@@ -2919,21 +2919,21 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                             // detail row.
                             _mc = Convert.ToInt64(_dr["COLLECTION_ID"]);
                         }
-                        if (!InsertDiscartedTickets(_dr, SoftCountObject.m_imported_soft_count_id, _mc, _trx.SqlTransaction))
+                        if (!InsertDiscardedTickets(_dr, SoftCountObject.m_imported_soft_count_id, _mc, _trx.SqlTransaction))
                         {
-                            Log.Message("An error occurred in CollectSoftCounts() -InsertDiscartedTickets()-");
+                            Log.Message("An error occurred in CollectSoftCounts() -InsertDiscardedTickets()-");
                             return false;
                         }
 
                     }
                 }
                 _sw_button.Stop();
-                Log.Message(string.Format("CollectSoftCounts - 11.InsertDiscartedTickets - TotalEllapsed:{0} ms.", _sw_button.ElapsedMilliseconds));
+                Log.Message(string.Format("CollectSoftCounts - 11.InsertDiscardedTickets - TotalEllapsed:{0} ms.", _sw_button.ElapsedMilliseconds));
             }
             else
             {
                 Log.Message("CollectSoftCounts - 10.UpdateMobileBankCashierMovementsAndCageMeters - Not applicable - TotalEllapsed:0 ms.");
-                Log.Message("CollectSoftCounts - 11.InsertDiscartedTickets - Not applicable - TotalEllapsed:0 ms.");
+                Log.Message("CollectSoftCounts - 11.InsertDiscardedTickets - Not applicable - TotalEllapsed:0 ms.");
             }
             _total.Stop();
             Log.Message(string.Format("CollectSoftCounts - End - TotalEllapsed:{0} ms.", _total.ElapsedMilliseconds));

@@ -22,7 +22,7 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// <param name="ValueIn"></param>
         /// <param name="ValueOut"></param>
         /// <param name="CageSessionId"></param>
-        /// <param name="SurceTargetId"></param>
+        /// <param name="SourceTargetId"></param>
         /// <param name="ConceptId"></param>
         /// <param name="IsoCode"></param>
         /// <param name="CageCurrencyType"></param>
@@ -32,7 +32,7 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// <param name="ResultMeters"></param>
         /// <param name="ResultSessionMeters"></param>
         bool UpdateCageMeters(decimal ValueIn, decimal ValueOut, long? CageSessionId,
-            long SurceTargetId, long ConceptId, string IsoCode, CageCurrencyType CageCurrencyType,
+            long SourceTargetId, long ConceptId, string IsoCode, CageCurrencyType CageCurrencyType,
             UpdateCageMetersOperationType OperationType, UpdateCageMetersgetGetSessionMode SessionGetMode,
             out decimal ResultMeters, out decimal ResultSessionMeters, SqlTransaction Trx);
     }

@@ -34,13 +34,13 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         bool GetOperationTypeFromMoneyCollection(long MoneyCollectionId, long CashierMovementId, SqlTransaction Trx, out CageMovement ClsCageMovement);
 
         /// <summary>
-        /// GetCageMovementFromMoneyCollectioId
+        /// GetCageMovementFromMoneyCollectionId
         /// </summary>
         /// <param name="MoneyCollectionId"></param>
         /// <param name="Trx"></param>
         /// <param name="CageMovementId"></param>
         /// <returns></returns>
-        bool GetCageMovementFromMoneyCollectioId(long MoneyCollectionId, SqlTransaction Trx, out long CageMovementId);
+        bool GetCageMovementFromMoneyCollectionId(long MoneyCollectionId, SqlTransaction Trx, out long CageMovementId);
 
         /// <summary>
         /// GetCageMovementFromMoneyCollectionIds

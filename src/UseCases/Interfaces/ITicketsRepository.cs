@@ -19,7 +19,7 @@ namespace Bralavia.Business.Cage.UseCases.Interfaces
         /// <summary>
         /// Links a discarded ticket to both its soft count and its money collection.
         /// </summary>
-        bool InsertDiscartedTickets(Int64 TicketId, Int64 SoftCountId, Int64 MoneyCollectionId, SqlTransaction Trx);
+        bool InsertDiscardedTickets(Int64 TicketId, Int64 SoftCountId, Int64 MoneyCollectionId, SqlTransaction Trx);
 
         DataTable GetFixTerminalTickets(SqlTransaction Trx);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using Bralavia.Business.Cage.Adapters.DataAccess.Mappers.Interfaces;
+using Bralavia.Business.Cage.Constants;
 using Bralavia.Business.Cage.Domain.Entities.Old;
 using System.Reflection;
 using Bralavia.Logger;
@@ -34,52 +35,52 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Mappers
       {
         moneyCollection = new TYPE_NEW_COLLECTION
         {
-          user_id = GetValue<int>(reader, null, 11),
-          user_insertion_id = GetValue<int>(reader, null, 14),
-          stacker_id = GetValue<long>(reader, null, 13),
-          floor_id = GetValue<string>(reader, null, 23),
-          money_collection_id = GetValue<long>(reader, null, 8),
-          terminal_id = GetValue<int>(reader, null, 10),
-          insertion_date = GetValue<DateTime>(reader, null, 9),
-          extraction_date = GetValue<DateTime>(reader, null, 16),
-          collection_date = GetValue<DateTime>(reader, null, 15),
-          notes = GetValue<string>(reader, null, 12),
-          terminal_name = GetValue<string>(reader, null, 1),
-          user_name = GetValue<string>(reader, null, 0),
-          user_full_name = GetValue<string>(reader, null, 24),
-          real_ticket_count = GetValue<int>(reader, null, 7),
-          real_ticket_sum = GetValue<decimal>(reader, null, 6),
-          real_bills_count = GetValue<int>(reader, null, 5),
-          real_bills_sum = GetValue<decimal>(reader, null, 4),
-          theoretical_bills_sum = GetValue<decimal>(reader, null, 3),
-          theoretical_ticket_sum = GetValue<decimal>(reader, null, 2),
-          already_collected = ((GetValue<int>(reader, null, 17) & 3) != 0),
-          note_counter_events = GetValue<string>(reader, null, 21),
-          initial_meter = GetValue<string>(reader, null, 25),
-          final_meter = GetValue<string>(reader, null, 26),
-          status_reading_meter = GetValue<short>(reader, null, 27)
+          user_id = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_USER_ID),
+          user_insertion_id = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_USER_INSERTION_ID),
+          stacker_id = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_STACKER_ID),
+          floor_id = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_TERMINAL_FLOOR_ID),
+          money_collection_id = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_COLLECTION_ID),
+          terminal_id = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_TERMINAL_ID),
+          insertion_date = GetValue<DateTime>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_INSERTED_DATE_TIME),
+          extraction_date = GetValue<DateTime>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_EXTRACTION_DATE_TIME),
+          collection_date = GetValue<DateTime>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_COLLECTED_DATE_TIME),
+          notes = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_NOTES),
+          terminal_name = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_TERMINAL_NAME),
+          user_name = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_USER_NAME),
+          user_full_name = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_USER_FULL_NAME),
+          real_ticket_count = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_REAL_TICKET_COUNT),
+          real_ticket_sum = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_REAL_TICKET_SUM),
+          real_bills_count = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_REAL_BILLS_COUNT),
+          real_bills_sum = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_REAL_BILLS_SUM),
+          theoretical_bills_sum = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_THEORETICAL_BILLS_SUM),
+          theoretical_ticket_sum = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_THEORETICAL_TICKET_SUM),
+          already_collected = ((GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_STATUS) & 3) != 0),
+          note_counter_events = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_EVENTS),
+          initial_meter = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_INITIAL_METER),
+          final_meter = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_FINAL_METER),
+          status_reading_meter = GetValue<short>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_STATUS_READING_METER)
         };
         // Coin collection is decided in up to three steps, and each later check runs only while
-        // the result is still false. First the flag at ordinal 20 is read, then ordinal 19 is
-        // tested for being greater than zero, and in gaming hall mode ordinal 17 is tested for
-        // being greater than zero.
-        moneyCollection.is_coin_collection_enabled = GetValue<bool>(reader, null, 20);
+        // the result is still false. First the coins collection flag is read, then the expected
+        // coins collection is tested for being greater than zero, and in gaming hall mode the
+        // status is tested for being greater than zero.
+        moneyCollection.is_coin_collection_enabled = GetValue<bool>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_COINS_COLLECTION);
         if (!moneyCollection.is_coin_collection_enabled)
         {
-          moneyCollection.is_coin_collection_enabled = GetValue<decimal>(reader, null, 19) > 0;
+          moneyCollection.is_coin_collection_enabled = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_EXPECTED_COINS_COLLECTION) > 0;
         }
         if (IsGamingHallModeEnabled && !moneyCollection.is_coin_collection_enabled)
         {
-          moneyCollection.is_coin_collection_enabled = GetValue<int>(reader, null, 17) > 0;
+          moneyCollection.is_coin_collection_enabled = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_STATUS) > 0;
         }
 
-        cashierSessionId = GetValue<long>(reader, null, 18);
+        cashierSessionId = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_CASHIER_SESSION);
 
         // The terminal ISO code is read only for terminal collections with floor dual currency
         // enabled. Otherwise it stays empty.
         if (IsFloorDualCurrencyEnabled && cageOperationType == CageOperationType.FromTerminal)
         {
-          terminalIsoCode = GetValue<string>(reader, null, 22);
+          terminalIsoCode = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_TERMINAL_ISO_CODE);
         }
 
         return true;
@@ -103,23 +104,23 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Mappers
       {
         collectionDetails = new TYPE_MONEY_COLLECTION_DETAILS
         {
-          money_collection_id = GetValue<long>(reader, null, 1),
-          type = GetValue<int>(reader, null, 0),
-          ticket_validation_number = GetValue<long>(reader, null, 8),
-          ticket_validation_number_formatted = GetValue<long>(reader, null, 8).ToString(),
-          ticket_validation_type = GetValue<int>(reader, null, 10),
-          ticket_amount = GetValue<decimal>(reader, null, 2),
-          bill_denomination = GetValue<decimal>(reader, null, 3),
-          bill_real_count = GetValue<decimal>(reader, null, 4),
-          bill_theoretical_count = GetValue<decimal>(reader, null, 5),
-          bill_real_vs_theo_count_diff = GetValue<decimal>(reader, null, 6),
-          ticket_id = GetValue<long>(reader, null, 15),
-          ticketd_collected_money_collection = GetValue<long>(reader, null, 9),
-          ticket_terminal_expected = GetValue<string>(reader, null, 16),
-          ticket_cage_movement_id = GetValue<long>(reader, null, 11),
-          currency_type = (Bralavia.Enums.CageCurrencyType)GetValue<int>(reader, null, 12),
-          ticket_amount_issue = GetValue<decimal>(reader, null, 13),
-          ticket_currency_issue = GetValue<string>(reader, null, 14)
+          money_collection_id = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_MONEY_COLLECTION_ID),
+          type = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TYPE),
+          ticket_validation_number = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_VALIDATION_NUMBER),
+          ticket_validation_number_formatted = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_VALIDATION_NUMBER).ToString(),
+          ticket_validation_type = GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_VALIDATION_TYPE),
+          ticket_amount = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_AMOUNT),
+          bill_denomination = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_BILL_DENOM),
+          bill_real_count = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_BILLS_REAL_COUNT),
+          bill_theoretical_count = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_BILLS_THEO_COUNT),
+          bill_real_vs_theo_count_diff = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_BILLS_REAL_VS_THEO_COUNT),
+          ticket_id = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_ID),
+          ticketd_collected_money_collection = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_COLLECTED_TICKET_COLLECTION),
+          ticket_terminal_expected = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_TERMINAL),
+          ticket_cage_movement_id = GetValue<long>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_CM_ID),
+          currency_type = (Bralavia.Enums.CageCurrencyType)GetValue<int>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_CURRENCY_TYPE),
+          ticket_amount_issue = GetValue<decimal>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_AMOUNT_ISSUE),
+          ticket_currency_issue = GetValue<string>(reader, null, sql_constants.SQL_COLUMN_COLLECTION_DETAILS_TICKET_CURRENCY_ISSUE)
         };
         return true;
       }

@@ -1,4 +1,3 @@
-using System.Text;
 using Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces;
 
 namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
@@ -11,11 +10,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         /// </summary>
         public string UpdateCageMeters()
         {
-            var sql = new StringBuilder();
-
-            sql.Append("CageUpdateMeter");
-
-            return sql.ToString();
+            return "CageUpdateMeter";
         }
     }
 }

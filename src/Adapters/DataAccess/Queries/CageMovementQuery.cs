@@ -740,27 +740,27 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
     }//InsertMovement
 
     /// <summary>
-    /// Insert query of stacker collection detail
+    /// Query that clears the stacker collection details
     /// </summary>
     /// <returns>String. The SQL text query</returns>
-    public String InsertStackerCollectionDetails_1()
+    public String DeleteStackerCollectionDetails()
     {
       StringBuilder _sb = new StringBuilder();
 
       // This is the first step of saving stacker details. It clears the collection's previous
       // detail rows and ticket links so the later inserts do not add to stale ones, so it must run
-      // before steps 2 and 3.
+      // before UpdateStackerCollectionTicket and InsertStackerCollectionFaceValue.
       _sb.AppendLine("DELETE MONEY_COLLECTION_DETAILS WHERE MCD_COLLECTION_ID = @pCollectionId");
       _sb.AppendLine("UPDATE TICKETS SET TI_SAVED_MONEY_COLLECTION_ID = NULL WHERE TI_SAVED_MONEY_COLLECTION_ID = @pCollectionId");
 
       return _sb.ToString();
-    }//InsertStackerCollectionDetails_1
+    }//DeleteStackerCollectionDetails
 
     /// <summary>
     /// Insert ticket detail
     /// </summary>
     /// <returns>String. The SQL text query</returns>
-    public String InsertStackerCollectionDetails_2()
+    public String UpdateStackerCollectionTicket()
     {
       StringBuilder _sb = new StringBuilder();
 
@@ -772,7 +772,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
       _sb.AppendLine(" WHERE   TI_TICKET_ID = @pTicketId                                 ");
 
       return _sb.ToString();
-    }//InsertStackerCollectionDetails_2
+    }//UpdateStackerCollectionTicket
 
     /// <summary>
     /// Query that insert stacker collection details 
@@ -782,11 +782,12 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
     /// <para>pNumExpected</para> 
     /// </summary>
     /// <returns>String. The SQL text query</returns>
-    public String InsertStackerCollectionDetails_3()
+    public String InsertStackerCollectionFaceValue()
     {
       StringBuilder _sb = new StringBuilder();
 
-      // This runs once per face value, after step 1 has removed the old rows for the collection.
+      // This runs once per face value, after DeleteStackerCollectionDetails has removed the old
+      // rows for the collection.
       _sb.AppendLine("INSERT INTO   MONEY_COLLECTION_DETAILS  ");
       _sb.AppendLine("            ( MCD_COLLECTION_ID         ");
       _sb.AppendLine("            , MCD_FACE_VALUE            ");
@@ -801,7 +802,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
       _sb.AppendLine("            , @pCurrencyType )          ");
 
       return _sb.ToString();
-    }//InsertStackerCollectionDetails_3
+    }//InsertStackerCollectionFaceValue
 
     /// <summary>
     /// Update money collection
@@ -810,7 +811,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
     /// <param name="IsFillOutMovement">Whether the movement is a fill out</param>
     /// <param name="IsPromoBoxOrAcceptor">Whether the terminal is a promobox or an acceptor</param>
     /// <returns>String. The SQL text query</returns>
-    public String UpdateStackerCollecionMoneyCollection(Boolean IsCashierCollection, Boolean IsFillOutMovement, Boolean IsPromoBoxOrAcceptor)
+    public String UpdateStackerCollectionMoneyCollection(Boolean IsCashierCollection, Boolean IsFillOutMovement, Boolean IsPromoBoxOrAcceptor)
     {
       StringBuilder _sb = new StringBuilder();
       // The OUTPUT rows are gathered here and returned by the final SELECT. An empty result means
@@ -884,7 +885,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
 
 
       return _sb.ToString();
-    }// UpdateStackerCollecionMoneyCollection
+    }// UpdateStackerCollectionMoneyCollection
 
     /// <summary>
     /// Query to get ISOCodes  
@@ -966,7 +967,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
     /// Query to get currecy_exchange DESCRIPTION default name
     /// </summary>
     /// <returns>String. The SQL text query</returns>
-    public String GetSqlGetCurrecyDescription()
+    public String GetSqlGetCurrencyDescription()
     {
       StringBuilder _sb = new StringBuilder();
 
@@ -975,7 +976,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
       _sb.AppendLine(" WHERE    CE_CURRENCY_ISO_CODE = @pISOCode ");
       _sb.AppendLine("   AND    CE_TYPE = @pType");
       return _sb.ToString();
-    }//GetSqlGetCurrecyDescription
+    }//GetSqlGetCurrencyDescription
 
     /// <summary>
     /// Initialize the data for all currencies

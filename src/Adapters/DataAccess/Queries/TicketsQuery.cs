@@ -25,7 +25,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         /// </summary>
         public String UpdateCollectedTickets()
         {
-            return new CageMovementQuery().InsertStackerCollectionDetails_2();
+            return new CageMovementQuery().UpdateStackerCollectionTicket();
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries
         /// <summary>
         /// Records a ticket discarded from a soft count collection.
         /// </summary>
-        public String InsertDiscartedTickets()
+        public String InsertDiscardedTickets()
         {
             StringBuilder _sb = new StringBuilder();
 

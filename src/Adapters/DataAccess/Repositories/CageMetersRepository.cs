@@ -34,7 +34,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         /// only when a row comes back and the mapper accepts it. Both out values start at 0, so on
         /// false they are 0 or whatever the mapper wrote before it failed.
         /// </summary>
-        public bool UpdateCageMeters(decimal ValueIn, decimal ValueOut, long? CageSessionId, long SurceTargetId, long ConceptId, string IsoCode, CageCurrencyType CageCurrencyType, UpdateCageMetersOperationType OperationType, UpdateCageMetersgetGetSessionMode SessionGetMode, out decimal ResultMeters, out decimal ResultSessionMeters, SqlTransaction Trx)
+        public bool UpdateCageMeters(decimal ValueIn, decimal ValueOut, long? CageSessionId, long SourceTargetId, long ConceptId, string IsoCode, CageCurrencyType CageCurrencyType, UpdateCageMetersOperationType OperationType, UpdateCageMetersgetGetSessionMode SessionGetMode, out decimal ResultMeters, out decimal ResultSessionMeters, SqlTransaction Trx)
         {
             ResultMeters = 0;
             ResultSessionMeters = 0;
@@ -59,7 +59,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     }
 
                     _cmd.Parameters.Add("@pConceptId", SqlDbType.BigInt).Value = ConceptId;
-                    _cmd.Parameters.Add("@pSourceTagetId", SqlDbType.BigInt).Value = SurceTargetId;
+                    _cmd.Parameters.Add("@pSourceTagetId", SqlDbType.BigInt).Value = SourceTargetId;
                     _cmd.Parameters.Add("@pIsoCode", SqlDbType.NVarChar).Value = IsoCode;
                     // The enum arguments are sent as integers, so their underlying values must
                     // match the codes the procedure expects.

@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Reflection;
 using Bralavia.Business.Cage.Adapters.DataAccess.Mappers.Interfaces;
 using Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces;
+using Bralavia.Business.Cage.Constants;
 using Bralavia.Business.Cage.Domain.Dtos;
 using Bralavia.Business.Cage.Domain.Entities;
 using Bralavia.Business.Cage.Domain.Entities.Old;
@@ -92,7 +93,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         /// Unlike ReadMovementIdByMoneyCollection, a missing row or NULL returns false here, with
         /// the id left at -1.
         /// </summary>
-        public bool GetCageMovementFromMoneyCollectioId(long MoneyCollectionId, SqlTransaction Trx, out long CageMovementId)
+        public bool GetCageMovementFromMoneyCollectionId(long MoneyCollectionId, SqlTransaction Trx, out long CageMovementId)
         {
             CageMovementId = -1;
 
@@ -718,33 +719,30 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
             foreach (DataRow _row in _rows_to_update)
             {
                 // Update
-                _sql_str = GamingHall.CageStock.GetSqlCommandUpdateCageStock(FeatureChips.IsCurrencyExchangeTypeChips((CurrencyExchangeType)_row[2]), (decimal)_row[1], OperationType, _is_main_cashier_session, 0);
+                _sql_str = GamingHall.CageStock.GetSqlCommandUpdateCageStock(FeatureChips.IsCurrencyExchangeTypeChips((CurrencyExchangeType)_row[CageControlConstants.DT_COLUMN_CURRENCY_CURRENCY_TYPE]), (decimal)_row[CageControlConstants.DT_COLUMN_CURRENCY_DENOMINATION], OperationType, _is_main_cashier_session, 0);
 
                 try
                 {
                     using (SqlCommand _sql_cmd = new SqlCommand(_sql_str, Trx.Connection, Trx))
                     {
-                        // Column layout used below: 0 ISO code, 1 denomination, 2 currency/ISO
-                        // type, 3 color, 5 name, 6 drawing, 7 chip id, 10/11 quantities, 13/14
-                        // cashier quantities, 15 final stock.
-                        _sql_cmd.Parameters.Add("@pISOCode", SqlDbType.NVarChar, 3).Value = _row[0].ToString();
-                        _sql_cmd.Parameters.Add("@pISOType", SqlDbType.Int).Value = _row[2];
-                        _sql_cmd.Parameters.Add("@pDenomination", SqlDbType.Money).Value = _row[1];
-                        _sql_cmd.Parameters.Add("@pColor", SqlDbType.Int).Value = _row[3];
-                        _sql_cmd.Parameters.Add("@pName", SqlDbType.NVarChar, 50).Value = _row[5].ToString();
-                        _sql_cmd.Parameters.Add("@pDrawing", SqlDbType.NVarChar, 50).Value = _row[6].ToString();
+                        _sql_cmd.Parameters.Add("@pISOCode", SqlDbType.NVarChar, 3).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_ISO_CODE].ToString();
+                        _sql_cmd.Parameters.Add("@pISOType", SqlDbType.Int).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_CURRENCY_TYPE];
+                        _sql_cmd.Parameters.Add("@pDenomination", SqlDbType.Money).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_DENOMINATION];
+                        _sql_cmd.Parameters.Add("@pColor", SqlDbType.Int).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_CHIP_COLOR];
+                        _sql_cmd.Parameters.Add("@pName", SqlDbType.NVarChar, 50).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_CHIP_NAME].ToString();
+                        _sql_cmd.Parameters.Add("@pDrawing", SqlDbType.NVarChar, 50).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_CHIP_DRAWING].ToString();
                         // A chip id of 0 or less is stored as NULL.
-                        _sql_cmd.Parameters.Add("@pChipId", SqlDbType.BigInt).Value = Convert.ToInt64(_row[7]) > 0 ? _row[7] : DBNull.Value;
+                        _sql_cmd.Parameters.Add("@pChipId", SqlDbType.BigInt).Value = Convert.ToInt64(_row[CageControlConstants.DT_COLUMN_CURRENCY_CHIP_ID]) > 0 ? _row[CageControlConstants.DT_COLUMN_CURRENCY_CHIP_ID] : DBNull.Value;
 
                         // Bill rows are stored with currency type 0. Every other type is stored
                         // with its own value.
-                        if ((CageCurrencyType)_row[2] == CageCurrencyType.Bill)
+                        if ((CageCurrencyType)_row[CageControlConstants.DT_COLUMN_CURRENCY_CURRENCY_TYPE] == CageCurrencyType.Bill)
                         {
                             _sql_cmd.Parameters.Add("@pCurrencyType", SqlDbType.Int).Value = 0;
                         }
                         else
                         {
-                            _sql_cmd.Parameters.Add("@pCurrencyType", SqlDbType.Int).Value = _row[2].ToString();
+                            _sql_cmd.Parameters.Add("@pCurrencyType", SqlDbType.Int).Value = _row[CageControlConstants.DT_COLUMN_CURRENCY_CURRENCY_TYPE].ToString();
                         }
 
                         // When sending to gaming tables with closing stocks, the quantity comes
@@ -752,23 +750,23 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         if (OperationType == CageOperationType.ToGamingTables && closingStocks != null)
                         {
                             _new_quantity = GetQuantity(_row);
-                            _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[13]));
+                            _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[CageControlConstants.DT_COLUMN_CURRENCY_CASHIER_QUANTITY]));
 
                         }
                         else
                         {
-                            // Negative denominations, except -200, read their quantities from
-                            // columns 11 and 14 instead of 10 and 13. The same test decides the
-                            // write-back further down.
-                            if ((decimal)_row[1] < 0 && (decimal)_row[1] != -200)
+                            // Negative denominations, except the tickets code, read their
+                            // quantities from the total columns instead of the quantity columns.
+                            // The same test decides the write-back further down.
+                            if ((decimal)_row[CageControlConstants.DT_COLUMN_CURRENCY_DENOMINATION] < 0 && (decimal)_row[CageControlConstants.DT_COLUMN_CURRENCY_DENOMINATION] != CageControlConstants.TICKETS_CODE)
                             {
-                                _new_quantity = Convert.ToDecimal(GetRowValue(_row[11]));
-                                _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[14]));
+                                _new_quantity = Convert.ToDecimal(GetRowValue(_row[CageControlConstants.DT_COLUMN_CURRENCY_TOTAL]));
+                                _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[CageControlConstants.DT_COLUMN_CURRENCY_CASHIER_TOTAL]));
                             }
                             else
                             {
-                                _new_quantity = Convert.ToDecimal(GetRowValue(_row[10]));
-                                _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[13]));
+                                _new_quantity = Convert.ToDecimal(GetRowValue(_row[CageControlConstants.DT_COLUMN_CURRENCY_QUANTITY]));
+                                _new_cashier_quantity = Convert.ToDecimal(GetRowValue(_row[CageControlConstants.DT_COLUMN_CURRENCY_CASHIER_QUANTITY]));
                             }
                         }
 
@@ -798,7 +796,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         }
 
                         // Chips
-                        if (!FeatureChips.IsCurrencyExchangeTypeChips((CurrencyExchangeType)_row[2]))
+                        if (!FeatureChips.IsCurrencyExchangeTypeChips((CurrencyExchangeType)_row[CageControlConstants.DT_COLUMN_CURRENCY_CURRENCY_TYPE]))
                         {
                             _sql_cmd.Parameters.Add("@pQuantity", SqlDbType.Money).Value = _new_quantity;
                         }
@@ -809,7 +807,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
 
                         if (OperationType == CageOperationType.ToTerminal && _is_main_cashier_session)
                         {
-                            if (_row[0].ToString() != "X02" && _row[0].ToString() != "X02")
+                            if (_row[CageControlConstants.DT_COLUMN_CURRENCY_ISO_CODE].ToString() != CageControlConstants.CHIPS_COLOR)
                             {
                                 _sql_cmd.Parameters.Add("@pCashierQuantity", SqlDbType.Money).Value = _new_cashier_quantity;
                             }
@@ -820,7 +818,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         }
                         else
                         {
-                            _sql_cmd.Parameters.Add("@pCashierQuantity", SqlDbType.Int).Value = GetRowValue(_row[14]);
+                            _sql_cmd.Parameters.Add("@pCashierQuantity", SqlDbType.Int).Value = GetRowValue(_row[CageControlConstants.DT_COLUMN_CURRENCY_CASHIER_TOTAL]);
                         }
                         _rows_updated = _sql_cmd.ExecuteNonQuery();
                         if (_rows_updated != 1)
@@ -829,17 +827,18 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                         }
 
                         // For ToTerminal, the applied quantity is written back into the row's
-                        // cashier column (13, or 14 for negative denominations other than -200).
-                        // This lets the caller see the value that was used.
+                        // cashier quantity column (the cashier total for negative denominations
+                        // other than the tickets code). This lets the caller see the value that
+                        // was used.
                         if (OperationType == CageOperationType.ToTerminal && !_is_main_cashier_session)
                         {
-                            if ((decimal)_row[1] < 0 && (decimal)_row[1] != -200)
+                            if ((decimal)_row[CageControlConstants.DT_COLUMN_CURRENCY_DENOMINATION] < 0 && (decimal)_row[CageControlConstants.DT_COLUMN_CURRENCY_DENOMINATION] != CageControlConstants.TICKETS_CODE)
                             {
-                                _row[14] = _new_quantity;
+                                _row[CageControlConstants.DT_COLUMN_CURRENCY_CASHIER_TOTAL] = _new_quantity;
                             }
                             else
                             {
-                                _row[13] = _new_quantity;
+                                _row[CageControlConstants.DT_COLUMN_CURRENCY_CASHIER_QUANTITY] = _new_quantity;
                             }
                         }
                     }
@@ -869,8 +868,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                 {
                     if (StackerCollectionId < 0)
                     {
-                        var sql_str = Queries.InsertStackerCollectionDetails_1();
-                        _sql_cmd.CommandText = sql_str;
+                        _sql_cmd.CommandText = Queries.DeleteStackerCollectionDetails();
                         _sql_cmd.Parameters.Add("@pCollectionId", SqlDbType.BigInt).Value = -StackerCollectionId;
                         _sql_cmd.ExecuteNonQuery();
 
@@ -881,8 +879,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     // record a face value with collected and expected counts.
                     if (IsTicket)
                     {
-                        var sql_str = Queries.InsertStackerCollectionDetails_2();
-                        _sql_cmd.CommandText = sql_str;
+                        _sql_cmd.CommandText = Queries.UpdateStackerCollectionTicket();
                         _sql_cmd.Parameters.Add("@CollectedMoneyCollection", SqlDbType.BigInt).Value = Detail.money_collection_id;
                         _sql_cmd.Parameters.Add("@pTicketId", SqlDbType.BigInt).Value = Detail.ticket_id;
                         _sql_cmd.Parameters.Add("@pCollectionId", SqlDbType.BigInt).Value = Detail.money_collection_id;
@@ -890,8 +887,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     }
                     else
                     {
-                        var sql_str = Queries.InsertStackerCollectionDetails_3();
-                        _sql_cmd.CommandText = sql_str;
+                        _sql_cmd.CommandText = Queries.InsertStackerCollectionFaceValue();
                         _sql_cmd.Parameters.Add("@pCollectionId", SqlDbType.BigInt).Value = Detail.money_collection_id;
                         _sql_cmd.Parameters.Add("@pFaceValue", SqlDbType.Money).Value = Detail.bill_denomination;
                         _sql_cmd.Parameters.Add("@pNumCollected", SqlDbType.Money).Value = Detail.bill_real_count;
@@ -943,7 +939,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
             Boolean _CASHIER_COLLECT_VALIDATE_TOTALS = false;
             Table = new DataTable();
 
-            _sql_str = Queries.UpdateStackerCollecionMoneyCollection(IsCashierCollection, _CASHIER_COLLECT_VALIDATE_TOTALS, CageControl.PromoboxOrAcceptor);
+            _sql_str = Queries.UpdateStackerCollectionMoneyCollection(IsCashierCollection, _CASHIER_COLLECT_VALIDATE_TOTALS, CageControl.PromoboxOrAcceptor);
 
             try
             {
@@ -1054,7 +1050,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         {
             Description = string.Empty;
 
-            string _sql_str = Queries.GetSqlGetCurrecyDescription();
+            string _sql_str = Queries.GetSqlGetCurrencyDescription();
 
             try
             {

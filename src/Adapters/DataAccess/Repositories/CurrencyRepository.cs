@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Reflection;
 using Bralavia.Business.Cage.Adapters.DataAccess.Mappers.Interfaces;
 using Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces;
+using Bralavia.Business.Cage.Constants;
 using Bralavia.Business.Cage.UseCases.Interfaces;
 using Bralavia.Constants.Legacy.Cages;
 using Bralavia.Database;
@@ -83,17 +84,16 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     // NULL.
                     _sql_cmd.Parameters.Add("@pIsoCode", SqlDbType.NVarChar).Value = isoCode;
 
-                    // These negative codes and "X02" are fixed literals that the generated SQL
-                    // matches against. Change them only together with the database.
-                    _sql_cmd.Parameters.Add("@pCageTicketCode", SqlDbType.Int).Value = -200;
+                    // These codes are fixed values that the generated SQL matches against. Change
+                    // them only together with the database.
+                    _sql_cmd.Parameters.Add("@pCageTicketCode", SqlDbType.Int).Value = CageControlConstants.TICKETS_CODE;
                     _sql_cmd.Parameters.Add("@pCageCoinsCode", SqlDbType.Int).Value = -100;
                     _sql_cmd.Parameters.Add("@pCageBankCardCode", SqlDbType.Int).Value = -1;
                     _sql_cmd.Parameters.Add("@pCageCheckCode", SqlDbType.Int).Value = -2;
                     _sql_cmd.Parameters.Add("@pCageCard2GoCode", SqlDbType.Int).Value = -6;
-                    // An Int16 boxed into an Int parameter; the value sent is still -7.
-                    _sql_cmd.Parameters.Add("@pCageCreditLines", SqlDbType.Int).Value = (Int16)(-7);
+                    _sql_cmd.Parameters.Add("@pCageCreditLines", SqlDbType.Int).Value = -7;
 
-                    _sql_cmd.Parameters.Add("@pCageChipsColorCode", SqlDbType.NVarChar).Value = "X02";
+                    _sql_cmd.Parameters.Add("@pCageChipsColorCode", SqlDbType.NVarChar).Value = CageControlConstants.CHIPS_COLOR;
 
                     using (SqlDataAdapter _sql_dt = new SqlDataAdapter(_sql_cmd))
                     {

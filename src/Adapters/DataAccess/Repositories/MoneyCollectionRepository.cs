@@ -468,7 +468,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
           _sql_cmd.Parameters.Add("@pWorkingDay", SqlDbType.DateTime).Value = WorkingDay;
           // The margin comes from the SoftCount GDW.Margin general parameter, and is 0 when the
           // parameter is not set.
-          _sql_cmd.Parameters.Add("@pMargin", SqlDbType.Int).Value = (Int32)WELVOLIA.Common.GeneralParam.GetInt32("SoftCount", "GDW.Margin", 0);
+          _sql_cmd.Parameters.Add("@pMargin", SqlDbType.Int).Value = WELVOLIA.Common.GeneralParam.GetInt32("SoftCount", "GDW.Margin", 0);
           using (SqlDataAdapter _da = new SqlDataAdapter(_sql_cmd))
           {
             _da.Fill(MoneyCollection);

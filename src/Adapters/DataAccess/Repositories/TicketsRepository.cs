@@ -174,11 +174,11 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
         /// <summary>
         /// Returns false when no row was affected or when an exception occurs.
         /// </summary>
-        public bool InsertDiscartedTickets(Int64 TicketId, Int64 SoftCountId, Int64 MoneyCollectionId, SqlTransaction Trx)
+        public bool InsertDiscardedTickets(Int64 TicketId, Int64 SoftCountId, Int64 MoneyCollectionId, SqlTransaction Trx)
         {
             try
             {
-                using (SqlCommand _sql_cmd = new SqlCommand(Queries.InsertDiscartedTickets(), Trx.Connection, Trx))
+                using (SqlCommand _sql_cmd = new SqlCommand(Queries.InsertDiscardedTickets(), Trx.Connection, Trx))
                 {
                     _sql_cmd.Parameters.Add("@pTicketId", SqlDbType.BigInt).Value = TicketId;
                     _sql_cmd.Parameters.Add("@pSoftCountId", SqlDbType.BigInt).Value = SoftCountId;

@@ -12,7 +12,7 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces
     /// <summary>
     /// The flag changes the SQL text that is returned.
     /// </summary>
-    string GetSqlGetCageMovement(bool ShowWithoutCasgeId);
+    string GetSqlGetCageMovement(bool ShowWithoutCageId);
 
     string GetSqlGetPartialInfoCageMovementByCageMovementId();
 
@@ -36,19 +36,19 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces
 
     string InsertMovement(long RelatedMovementId);
 
-    string InsertStackerCollectionDetails_1();
+    string DeleteStackerCollectionDetails();
     
-    string InsertStackerCollectionDetails_2();
+    string UpdateStackerCollectionTicket();
 
-    string InsertStackerCollectionDetails_3();
+    string InsertStackerCollectionFaceValue();
 
-    string UpdateStackerCollecionMoneyCollection(bool IsCashierCollection, bool IsFillOutMovement, bool IsPromoBoxOrAcceptor);
+    string UpdateStackerCollectionMoneyCollection(bool IsCashierCollection, bool IsFillOutMovement, bool IsPromoBoxOrAcceptor);
 
     string GetSqlGetAllowedISOCodeCurrency(string NationalCurrency, string IsoCode = "");
 
     string GetSqlGetAllowedISOCodeChip(string NationalCurrency);
 
-    string GetSqlGetCurrecyDescription();
+    string GetSqlGetCurrencyDescription();
 
     string GetSqlInitCurrencyData(ShowDenominationsMode ShowDenominations, string NationalCurrency, string IsoCode, CageOperationType OperationType);
 

@@ -37,10 +37,10 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Queries.Interfaces
         string ValidateTicketsPart2();
 
         /// <summary>
-        /// InsertDiscartedTickets
+        /// InsertDiscardedTickets
         /// </summary>
         /// <returns></returns>
-        string InsertDiscartedTickets();
+        string InsertDiscardedTickets();
 
         /// <summary>
         /// GetTicketIdAndCurrency

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Reflection;
 using WELVOLIA.Common;
+using Bralavia.Business.Cage.Constants;
 using Bralavia.Business.Cage.Domain.Dtos;
 using Bralavia.Business.Cage.Domain.Entities;
 using Bralavia.Business.Cage.UseCases.Interfaces;
@@ -678,13 +679,13 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                 // and the terminal just read. The change stays in place after the method returns.
                 CommonCashierInformation.SetCashierInformation(CageControl.CashierSessionId, CommonCashierInformation.UserId, CommonCashierInformation.UserName, _terminal_id, _cashier_name);
 
-                var _CahierSessionInfo = WELVOLIA.Common.CommonCashierInformation.CashierSessionInfo();
+                var _CashierSessionInfo = WELVOLIA.Common.CommonCashierInformation.CashierSessionInfo();
                 // The user type is forced to SYS_TITO, so the dual-currency branch below depends
                 // only on the floor dual-currency setting.
-                _CahierSessionInfo.UserType = GU_USER_TYPE.SYS_TITO;
-                CashierMovementsTable _cashier_movements = new CashierMovementsTable(_CahierSessionInfo);
+                _CashierSessionInfo.UserType = GU_USER_TYPE.SYS_TITO;
+                CashierMovementsTable _cashier_movements = new CashierMovementsTable(_CashierSessionInfo);
 
-                if (Bralavia.CommonExtended.CashierInfo.IsFloorDualCurrencyEnabled() && _CahierSessionInfo.UserType == GU_USER_TYPE.SYS_TITO)
+                if (Bralavia.CommonExtended.CashierInfo.IsFloorDualCurrencyEnabled() && _CashierSessionInfo.UserType == GU_USER_TYPE.SYS_TITO)
                 {
                     // An empty terminal ISO code falls back to the national currency, so the close
                     // movement always carries a currency.
@@ -769,9 +770,9 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
             DataTable _dt_collect_currency;
             DataTable _dt_chips;
             DataTable _dt_collection_chips;
-            DataRow _row1;
-            DataRow _row2;
-            DataRow[] _row;
+            DataRow _new_row;
+            DataRow _chip_row;
+            DataRow[] _chip_rows;
             Int32 _row_count;
             String _national_currency;
             String _cmd_txt;
@@ -808,44 +809,44 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     {
                         if (WELVOLIA.Common.FeatureChips.IsChipsValueTypeEnabled)
                         {
-                            _row1 = _dt_collect_currency.NewRow();
+                            _new_row = _dt_collect_currency.NewRow();
 
                             _cmd_txt = "CHS_ISO_CODE = '" + dr["CGC_ISO_CODE"] + "' AND TYPE = " + (Int32)ChipType.RE_GAMBLING;
-                            _row = _dt_chips.Select(_cmd_txt);
+                            _chip_rows = _dt_chips.Select(_cmd_txt);
 
-                            if (_row.Length > 0)
+                            if (_chip_rows.Length > 0)
                             {
-                                _row2 = _row[0];
+                                _chip_row = _chip_rows[0];
 
                                 // N continues the numbering after the existing rows. Example: 3
                                 // rows read means new rows get N = 3, 4 and so on.
-                                _row1["N"] = _row_count;
-                                _row1["CGC_ISO_CODE"] = _row2["CHS_ISO_CODE"];
-                                _row1["TYPE"] = ChipType.RE_GAMBLING;
-                                _row1["NAME"] = WELVOLIA.Common.FeatureChips.GetChipTypeDescription(ChipType.RE_GAMBLING, (String)_row2["CHS_ISO_CODE"]);
+                                _new_row["N"] = _row_count;
+                                _new_row["CGC_ISO_CODE"] = _chip_row["CHS_ISO_CODE"];
+                                _new_row["TYPE"] = ChipType.RE_GAMBLING;
+                                _new_row["NAME"] = WELVOLIA.Common.FeatureChips.GetChipTypeDescription(ChipType.RE_GAMBLING, (String)_chip_row["CHS_ISO_CODE"]);
 
-                                _dt_collect_currency.Rows.Add(_row1);
+                                _dt_collect_currency.Rows.Add(_new_row);
                                 _row_count++;
                             }
                         }
 
                         if (WELVOLIA.Common.FeatureChips.IsChipsNonRedeemableTypeEnabled)
                         {
-                            _row1 = _dt_collect_currency.NewRow();
+                            _new_row = _dt_collect_currency.NewRow();
 
                             _cmd_txt = "CHS_ISO_CODE = '" + dr["CGC_ISO_CODE"] + "' AND TYPE = " + (Int32)ChipType.NO_REDEEMABLE;
-                            _row = _dt_chips.Select(_cmd_txt);
+                            _chip_rows = _dt_chips.Select(_cmd_txt);
 
-                            if (_row.Length > 0)
+                            if (_chip_rows.Length > 0)
                             {
-                                _row2 = _row[0];
+                                _chip_row = _chip_rows[0];
 
-                                _row1["N"] = _row_count;
-                                _row1["CGC_ISO_CODE"] = _row2["CHS_ISO_CODE"];
-                                _row1["TYPE"] = ChipType.NO_REDEEMABLE;
-                                _row1["NAME"] = WELVOLIA.Common.FeatureChips.GetChipTypeDescription(ChipType.NO_REDEEMABLE, (String)_row2["CHS_ISO_CODE"]);
+                                _new_row["N"] = _row_count;
+                                _new_row["CGC_ISO_CODE"] = _chip_row["CHS_ISO_CODE"];
+                                _new_row["TYPE"] = ChipType.NO_REDEEMABLE;
+                                _new_row["NAME"] = WELVOLIA.Common.FeatureChips.GetChipTypeDescription(ChipType.NO_REDEEMABLE, (String)_chip_row["CHS_ISO_CODE"]);
 
-                                _dt_collect_currency.Rows.Add(_row1);
+                                _dt_collect_currency.Rows.Add(_new_row);
                                 _row_count++;
                             }
                         }
@@ -854,22 +855,22 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
 
                 if (WELVOLIA.Common.FeatureChips.IsChipsColorTypeEnabled && _dt_chips != null)
                 {
-                    _row1 = _dt_collect_currency.NewRow();
+                    _new_row = _dt_collect_currency.NewRow();
                     // Colour chips are looked up only under this fixed code and added at most
                     // once, not once per currency.
-                    _cmd_txt = "CHS_ISO_CODE = 'X02' AND TYPE = " + (Int32)ChipType.RE_CHIPS_COLOR;
-                    _row = _dt_chips.Select(_cmd_txt);
+                    _cmd_txt = "CHS_ISO_CODE = '" + CageControlConstants.CHIPS_COLOR + "' AND TYPE = " + (Int32)ChipType.RE_CHIPS_COLOR;
+                    _chip_rows = _dt_chips.Select(_cmd_txt);
 
-                    if (_row.Length > 0)
+                    if (_chip_rows.Length > 0)
                     {
-                        _row2 = _row[0];
+                        _chip_row = _chip_rows[0];
 
-                        _row1["N"] = _row_count;
-                        _row1["CGC_ISO_CODE"] = _row2["CHS_ISO_CODE"];
-                        _row1["TYPE"] = ChipType.RE_CHIPS_COLOR;
-                        _row1["NAME"] = WELVOLIA.Common.FeatureChips.GetChipTypeDescription(ChipType.RE_CHIPS_COLOR, (String)_row2["CHS_ISO_CODE"]);
+                        _new_row["N"] = _row_count;
+                        _new_row["CGC_ISO_CODE"] = _chip_row["CHS_ISO_CODE"];
+                        _new_row["TYPE"] = ChipType.RE_CHIPS_COLOR;
+                        _new_row["NAME"] = WELVOLIA.Common.FeatureChips.GetChipTypeDescription(ChipType.RE_CHIPS_COLOR, (String)_chip_row["CHS_ISO_CODE"]);
 
-                        _dt_collect_currency.Rows.Add(_row1);
+                        _dt_collect_currency.Rows.Add(_new_row);
                         _row_count++;
                     }
                 }
@@ -924,7 +925,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     _overall_value_text = Bralavia.I18N.Modules.GuiPlayerTracking.Resources.Legacy3401;
                 }
             }
-            else if (Type == -200)
+            else if (Type == CageControlConstants.TICKETS_CODE)
             {
                 _overall_value_text = Bralavia.I18N.Modules.GuiPlayerTracking.Resources.Legacy3365;
             }
@@ -975,7 +976,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     _cageCurrencyType = (CageCurrencyType)DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyType], false);
 
                     // The denomination and Total columns hold decimals (an empty value reads as 0).
-                    if (Convert.ToDecimal(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyDenomination], false)) == -200)
+                    if (Convert.ToDecimal(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.CurrencyDenomination], false)) == CageControlConstants.TICKETS_CODE)
                     {
                         if (Convert.ToDecimal(DataAccessManager.CageMovementRepository.GetRowValue(_row[(Int32)DataTableFields.Total], false)) == 0)
                         {

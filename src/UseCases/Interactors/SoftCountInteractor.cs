@@ -8,6 +8,7 @@ using WELVOLIA.Common.TITO;
 using WELVOLIA.Common.Utilities.Extensions;
 using Bralavia.Database;
 using Bralavia.Logger;
+using Bralavia.Business.Cage.Constants;
 using Bralavia.Business.Cage.Domain.Entities;
 using Bralavia.Constants;
 using Bralavia.Constants.Legacy;
@@ -116,24 +117,24 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
 
                 if (SoftCountTerminals != null && SoftCountTerminals.Rows.Count > 0)
                 {
-                    DataRow[] DtSeachRows;
+                    DataRow[] DtSearchRows;
 
                     if (FloorId != string.Empty)
                     {
-                        DtSeachRows = SoftCountTerminals.Select("FLOOR_ID = '" + (FloorId == null ? null : FloorId.Replace("'", "''")) + "'");
-                        if (DtSeachRows != null && DtSeachRows.Length > 0)
+                        DtSearchRows = SoftCountTerminals.Select("FLOOR_ID = '" + (FloorId == null ? null : FloorId.Replace("'", "''")) + "'");
+                        if (DtSearchRows != null && DtSearchRows.Length > 0)
                         {
                             // TERMINAL_ID is cast as Int32 and widened. Any other column type
                             // throws, which is caught and gives -1.
-                            return (Int32)DtSeachRows[0]["TERMINAL_ID"];
+                            return (Int32)DtSearchRows[0]["TERMINAL_ID"];
                         }
                     }
                     if (BaseName != string.Empty)
                     {
-                        DtSeachRows = SoftCountTerminals.Select("BASE_NAME = '" + (BaseName == null ? null : BaseName.Replace("'", "''")) + "'");
-                        if (DtSeachRows != null && DtSeachRows.Length > 0)
+                        DtSearchRows = SoftCountTerminals.Select("BASE_NAME = '" + (BaseName == null ? null : BaseName.Replace("'", "''")) + "'");
+                        if (DtSearchRows != null && DtSearchRows.Length > 0)
                         {
-                            return (Int32)DtSeachRows[0]["TERMINAL_ID"];
+                            return (Int32)DtSearchRows[0]["TERMINAL_ID"];
                         }
                     }
                 }
@@ -1406,7 +1407,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
 
                 CashierSessionInfo _cashier_session_info;
                 CashierMovementsTable _cashier_movements;
-                //Insert a cashier movment
+                //Insert a cashier movement
                 _cashier_session_info = CommonCashierInformation.CashierSessionInfo();
                 _cashier_session_info.UserType = GU_USER_TYPE.SYS_PROMOBOX;
                 _cashier_movements = new CashierMovementsTable(_cashier_session_info);
@@ -1993,7 +1994,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     if (_drDenomination["TYPE"].ToString() == ((Int32)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL).ToString()
                         || _drDenomination["TYPE"].ToString() == ((Int32)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.TICKET).ToString())
                     {
-                        if ((_drDenomination["TYPE"].ToString() == ((Int32)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL).ToString() && !Decimal.TryParse(Format.LocalNumberToDBNumber(_drDenomination["DENOMINATION_NUMERIC"].ToString()), out _current_denomination)) || (_drDenomination["TYPE"].ToString() == ((Int32)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.TICKET).ToString() && !Decimal.TryParse(Format.LocalNumberToDBNumber((-200).ToString()), out _current_denomination)))
+                        if ((_drDenomination["TYPE"].ToString() == ((Int32)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.BILL).ToString() && !Decimal.TryParse(Format.LocalNumberToDBNumber(_drDenomination["DENOMINATION_NUMERIC"].ToString()), out _current_denomination)) || (_drDenomination["TYPE"].ToString() == ((Int32)SoftCountDefinitions.TYPE_ROW_TICKET_BILL.TICKET).ToString() && !Decimal.TryParse(Format.LocalNumberToDBNumber(CageControlConstants.TICKETS_CODE.ToString()), out _current_denomination)))
                         {
                             Log.Message("An error occurred in GetAllSumCollectionDenom().");
                             return false;
@@ -2459,8 +2460,8 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                                 // -200 is the denomination used for every ticket row. The
                                 // descending sort on DENOMINATION_NUMERIC therefore puts tickets
                                 // after the bills.
-                                row_ctb["DENOMINATION"] = -200;
-                                row_ctb["DENOMINATION_NUMERIC"] = -200;
+                                row_ctb["DENOMINATION"] = CageControlConstants.TICKETS_CODE;
+                                row_ctb["DENOMINATION_NUMERIC"] = CageControlConstants.TICKETS_CODE;
 
                                 if (!RemoveWithOutCollectionId)
                                 {
@@ -2494,8 +2495,8 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                                     row_ctb["COLLECTED_BILLS_DENOMINATION_QUANTITY"] = 0;
                                 }
 
-                                row_ctb["DENOMINATION"] = -200;
-                                row_ctb["DENOMINATION_NUMERIC"] = -200;
+                                row_ctb["DENOMINATION"] = CageControlConstants.TICKETS_CODE;
+                                row_ctb["DENOMINATION_NUMERIC"] = CageControlConstants.TICKETS_CODE;
                             }
                         }
 
@@ -2587,8 +2588,8 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                                 _creating_partial_tickets && !_only_not_confirmed_file
                                 && !(KeepingImportData == FileCollection.PartialCollectionType.PARTIAL_IMPORT_TICKETS));
                             row["TICKET_VALIDATION_TYPE"] = TITO_VALIDATION_TYPE.SYSTEM;
-                            row["DENOMINATION"] = -200;
-                            row["DENOMINATION_NUMERIC"] = -200;
+                            row["DENOMINATION"] = CageControlConstants.TICKETS_CODE;
+                            row["DENOMINATION_NUMERIC"] = CageControlConstants.TICKETS_CODE;
                             row["EXPECTED_BILLS_DENOMINATION_QUANTITY"] = _processedSoftCount.TicketList.m_total_tickets_count;
                             row["COLLECTED_BILLS_DENOMINATION_QUANTITY"] = 1;
                             // Not counted only when discarding is on, the count is not yet
@@ -2746,7 +2747,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
         /// the targets set in the first step, so that step must stay first. Any step that returns
         /// false stops the sequence. Rolling back is left to the caller's transaction.
         /// </summary>
-        public bool CollectSoftCounts(ref DataTable MergedCollection, ref ImportedSoftCounts SoftCountObject, List<long> MoneyCollections, Int32 UserID, String UserName, Int64 CageSessionID, out DataTable TicketErrors, DB_TRX _trx, FileCollection.PartialCollectionType PartialType, FileCollection.PartialCollectionType KeepingImportData, Int64 File1, Int64 File2, FileCollection.ImportId MachineIdType, String ModifiedField, SoftCountDefinitions.COLLECTION_MODE CollectionMode, out DataTable DiscartedTickets, DateTime WorkingDay, Boolean CollectionGT)
+        public bool CollectSoftCounts(ref DataTable MergedCollection, ref ImportedSoftCounts SoftCountObject, List<long> MoneyCollections, Int32 UserID, String UserName, Int64 CageSessionID, out DataTable TicketErrors, DB_TRX _trx, FileCollection.PartialCollectionType PartialType, FileCollection.PartialCollectionType KeepingImportData, Int64 File1, Int64 File2, FileCollection.ImportId MachineIdType, String ModifiedField, SoftCountDefinitions.COLLECTION_MODE CollectionMode, out DataTable DiscardedTickets, DateTime WorkingDay, Boolean CollectionGT)
         {
             DataTable CollectionDetails;
             DataTable CageMovements;
@@ -2763,7 +2764,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                 Log.Message("CollectSoftCounts - Gaming table collection: true");
             }
             TicketErrors = new DataTable();
-            DiscartedTickets = new DataTable();
+            DiscardedTickets = new DataTable();
             // The status is captured before SetCollectedStatus sets it to COLLECTED. Later steps
             // need the status as it was when the collection started.
             _soft_count_status = SoftCountObject.m_status;
@@ -2822,23 +2823,23 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     && !(PartialType == FileCollection.PartialCollectionType.PARTIAL_NON_IMPORT))
                 {
 
-                    DiscartedTickets = CollectionDetails.Clone();
-                    DiscartedTickets.Clear();
+                    DiscardedTickets = CollectionDetails.Clone();
+                    DiscardedTickets.Clear();
 
                     // Rows are removed while looping. This works because Select returns a snapshot
                     // array, not a live view.
                     foreach (DataRow _dr in CollectionDetails.Select("ISNULL(TICKET_COLLECTED,0) >0"))
                     {
-                        DiscartedTickets.ImportRow(_dr);
+                        DiscardedTickets.ImportRow(_dr);
                         CollectionDetails.Rows.Remove(_dr);
                     }
                 }
                 _sw_button.Stop();
-                Log.Message(string.Format("CollectSoftCounts - 06.DiscartedTickets - TotalEllapsed:{0} ms.", _sw_button.ElapsedMilliseconds));
+                Log.Message(string.Format("CollectSoftCounts - 06.DiscardedTickets - TotalEllapsed:{0} ms.", _sw_button.ElapsedMilliseconds));
             }
             else
             {
-                Log.Message("CollectSoftCounts - 06.DiscartedTickets - Not applicable - TotalEllapsed:0 ms.");
+                Log.Message("CollectSoftCounts - 06.DiscardedTickets - Not applicable - TotalEllapsed:0 ms.");
             }
             _sw_button = Stopwatch.StartNew();
             if (!InsertMoneyCollectionDetails(CollectionDetails, _trx.SqlTransaction))
@@ -2910,7 +2911,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                 _sw_button = Stopwatch.StartNew();
                 if (GeneralParam.GetBoolean("TITO", "DiscardTicket.Collection"))
                 {
-                    foreach (DataRow _dr in DiscartedTickets.Select())
+                    foreach (DataRow _dr in DiscardedTickets.Select())
                     {
                         Int64 _mc = 0;
                         if (!_dr.IsNull("COLLECTION_ID"))

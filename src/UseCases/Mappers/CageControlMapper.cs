@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using WELVOLIA.Common;
 using WELVOLIA.Cage;
+using Bralavia.Business.Cage.Constants;
 using Bralavia.Business.Cage.UseCases.Mappers.Interface;
 using Bralavia.Business.Cage.Domain.Dtos;
 using Bralavia.Business.Cage.Domain.Entities.Old;
@@ -49,87 +50,87 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
         {
           #region MoneyCollection
 
-          if (DtMoneyCollection.Rows[0][0] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_ID_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.terminal_id = (Int32)DtMoneyCollection.Rows[0][0];
+            CageControl.NewMoneyCollection.terminal_id = (Int32)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_ID_EDIT_MODE];
           }
           else
           {
             CageControl.NewMoneyCollection.terminal_id = 0;
           }
 
-          if (DtMoneyCollection.Rows[0][7] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_AMOUNT_IN_BILLS_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.theoretical_bills_sum = (Decimal)DtMoneyCollection.Rows[0][7];
+            CageControl.NewMoneyCollection.theoretical_bills_sum = (Decimal)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_AMOUNT_IN_BILLS_EDIT_MODE];
           }
           else
           {
             CageControl.NewMoneyCollection.theoretical_bills_sum = 0;
           }
 
-          if (DtMoneyCollection.Rows[0][5] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_AMOUNT_IN_TICKETS_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.theoretical_ticket_sum = (Decimal)DtMoneyCollection.Rows[0][5];
+            CageControl.NewMoneyCollection.theoretical_ticket_sum = (Decimal)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_AMOUNT_IN_TICKETS_EDIT_MODE];
           }
           else
           {
             CageControl.NewMoneyCollection.theoretical_ticket_sum = 0;
           }
 
-          if (DtMoneyCollection.Rows[0][6] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_BILLS_COUNT_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.theoretical_bills_count = (Int32)DtMoneyCollection.Rows[0][6];
+            CageControl.NewMoneyCollection.theoretical_bills_count = (Int32)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_BILLS_COUNT_EDIT_MODE];
           }
           else
           {
             CageControl.NewMoneyCollection.theoretical_bills_count = 0;
           }
 
-          if (DtMoneyCollection.Rows[0][4] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TICKETS_COUNT_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.theoretical_ticket_count = (Int32)DtMoneyCollection.Rows[0][4];
+            CageControl.NewMoneyCollection.theoretical_ticket_count = (Int32)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TICKETS_COUNT_EDIT_MODE];
           }
           else
           {
             CageControl.NewMoneyCollection.theoretical_ticket_count = 0;
           }
 
-          if (DtMoneyCollection.Rows[0][2] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_INSERTED_DATE_TIME_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.insertion_date = (DateTime)DtMoneyCollection.Rows[0][2];
+            CageControl.NewMoneyCollection.insertion_date = (DateTime)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_INSERTED_DATE_TIME_EDIT_MODE];
           }
 
-          if (DtMoneyCollection.Rows[0][3] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_EXTRACTION_DATE_TIME_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.extraction_date = (DateTime)DtMoneyCollection.Rows[0][3];
+            CageControl.NewMoneyCollection.extraction_date = (DateTime)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_EXTRACTION_DATE_TIME_EDIT_MODE];
           }
 
-          if (DtMoneyCollection.Rows[0][1] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_NAME_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.terminal_name = (String)DtMoneyCollection.Rows[0][1];
+            CageControl.NewMoneyCollection.terminal_name = (String)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_NAME_EDIT_MODE];
           }
 
-          if (DtMoneyCollection.Rows[0][8] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_COLLECTION_ID_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.money_collection_id = (Int64)DtMoneyCollection.Rows[0][8];
+            CageControl.NewMoneyCollection.money_collection_id = (Int64)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_COLLECTION_ID_EDIT_MODE];
           }
 
-          if (DtMoneyCollection.Rows[0][10] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_STACKER_ID_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.stacker_id = (Int64)DtMoneyCollection.Rows[0][10];
+            CageControl.NewMoneyCollection.stacker_id = (Int64)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_STACKER_ID_EDIT_MODE];
           }
 
-          if (DtMoneyCollection.Rows[0][12] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_COIN_COLLECTION_EDIT_MODE] != DBNull.Value)
           {
-            // Coin collection also counts as enabled when the flag is off but the amount in column
-            // 11 is above zero, so collected coins are not hidden.
-            CageControl.NewMoneyCollection.is_coin_collection_enabled = (Boolean)DtMoneyCollection.Rows[0][12];
+            // Coin collection also counts as enabled when the flag is off but the expected coin
+            // amount is above zero, so collected coins are not hidden.
+            CageControl.NewMoneyCollection.is_coin_collection_enabled = (Boolean)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_COIN_COLLECTION_EDIT_MODE];
 
             if (!CageControl.NewMoneyCollection.is_coin_collection_enabled)
             {
-              if (DtMoneyCollection.Rows[0][11] != DBNull.Value)
+              if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_EXPECTED_COIN_COLLECTION_EDIT_MODE] != DBNull.Value)
               {
-                if ((Decimal)DtMoneyCollection.Rows[0][11] > 0)
+                if ((Decimal)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_EXPECTED_COIN_COLLECTION_EDIT_MODE] > 0)
                 {
                   CageControl.NewMoneyCollection.is_coin_collection_enabled = true;
                 }
@@ -137,36 +138,36 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
             }
           }
 
-          if (DtMoneyCollection.Rows[0][13] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_ID_ByPROMOBOX_EDIT_MODE] != DBNull.Value)
           {
             // Keeps a terminal cashier id already set in CountR mode, and only fills it there when
             // it is zero.
             if (!CageControl.IsCountR || CageControl.TerminalCashierId == 0)
             {
-              CageControl.TerminalCashierId = (Int32)DtMoneyCollection.Rows[0][13];
+              CageControl.TerminalCashierId = (Int32)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_ID_ByPROMOBOX_EDIT_MODE];
             }
           }
 
-          if (DtMoneyCollection.Rows[0][14] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_CASHIER_SESSION_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.CashierSessionId = (Int64)DtMoneyCollection.Rows[0][14];
+            CageControl.CashierSessionId = (Int64)DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_CASHIER_SESSION_EDIT_MODE];
           }
 
-          // Starts with the national currency; the terminal currency from column 15 replaces it
-          // only for the open cashier dialog with floor dual currency on.
+          // Starts with the national currency; the terminal currency replaces it only for the open
+          // cashier dialog with floor dual currency on.
           CageControl.TerminalIsoCode = WELVOLIA.Common.CurrencyExchange.GetNationalCurrency();
 
           if (Bralavia.CommonExtended.CashierInfo.IsFloorDualCurrencyEnabled() && CageControl.OperationType == (Int16)CageControlOperationType.OpenCashierDialog)
           {
-            if (DtMoneyCollection.Rows[0][15] != DBNull.Value)
+            if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_ISO_CODE_EDIT_MODE] != DBNull.Value)
             {
-              CageControl.TerminalIsoCode = DtMoneyCollection.Rows[0][15].ToString();
+              CageControl.TerminalIsoCode = DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_ISO_CODE_EDIT_MODE].ToString();
             }
           }
 
-          if (DtMoneyCollection.Rows[0][16] != DBNull.Value)
+          if (DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_FLOOR_ID_EDIT_MODE] != DBNull.Value)
           {
-            CageControl.NewMoneyCollection.floor_id = DtMoneyCollection.Rows[0][16].ToString();
+            CageControl.NewMoneyCollection.floor_id = DtMoneyCollection.Rows[0][MoneyCollectionConstants.SQL_COLUMN_COLLECTION_TERMINAL_FLOOR_ID_EDIT_MODE].ToString();
           }
 
           #endregion
@@ -179,42 +180,42 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
 
             // A denomination of -50 with an amount marks a coin total row. Only its amount is
             // stored, and all the normal detail fields are skipped.
-            if (!((_row[3] != DBNull.Value && (Int32)(Decimal)_row[3] == -50) && _row[2] != DBNull.Value))
+            if (!((_row[MoneyCollectionConstants.SQL_COLUMN_DENOMINATION_EDIT_MODE] != DBNull.Value && (Int32)(Decimal)_row[MoneyCollectionConstants.SQL_COLUMN_DENOMINATION_EDIT_MODE] == -50) && _row[MoneyCollectionConstants.SQL_COLUMN_TICKET_THEORETICAL_VALUE_EDIT_MODE] != DBNull.Value))
             {
-              if (_row[0] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_OR_NOTE_EDIT_MODE] != DBNull.Value)
               {
                 // Type 0 becomes TITO when the general parameter says no tickets are collected.
-                if ((Int32)_row[0] == 0 && GeneralParam.GetInt32("TITO", "TicketsCollection") == (Int32)TITOCollectonFilterMode.NoCollectAnyTickets)
+                if ((Int32)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_OR_NOTE_EDIT_MODE] == 0 && GeneralParam.GetInt32("TITO", "TicketsCollection") == (Int32)TITOCollectonFilterMode.NoCollectAnyTickets)
                 {
                   _money_collection_detail.type = (Int32)DataType.TITO;
                 }
                 else
                 {
-                  _money_collection_detail.type = (Int32)_row[0];
+                  _money_collection_detail.type = (Int32)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_OR_NOTE_EDIT_MODE];
                 }
               }
 
-              if (_row[1] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_NUMBER_EDIT_MODE] != DBNull.Value)
               {
-                _money_collection_detail.ticket_validation_number_formatted = _row[1].ToString();
-                // Column 1 is unboxed directly to long, so it must hold an Int64 or the whole map
-                // fails.
-                _money_collection_detail.ticket_validation_number = (long)_row[1];
+                _money_collection_detail.ticket_validation_number_formatted = _row[MoneyCollectionConstants.SQL_COLUMN_TICKET_NUMBER_EDIT_MODE].ToString();
+                // The ticket number is unboxed directly to long, so it must hold an Int64 or the
+                // whole map fails.
+                _money_collection_detail.ticket_validation_number = (long)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_NUMBER_EDIT_MODE];
               }
 
-              if (_row[3] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_DENOMINATION_EDIT_MODE] != DBNull.Value)
               {
-                _money_collection_detail.bill_denomination = (Decimal)_row[3];
+                _money_collection_detail.bill_denomination = (Decimal)_row[MoneyCollectionConstants.SQL_COLUMN_DENOMINATION_EDIT_MODE];
               }
 
-              if (_row[2] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_THEORETICAL_VALUE_EDIT_MODE] != DBNull.Value)
               {
-                _money_collection_detail.ticket_amount = (Decimal)_row[2];
+                _money_collection_detail.ticket_amount = (Decimal)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_THEORETICAL_VALUE_EDIT_MODE];
               }
 
-              if (_row[4] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_THEORETICAL_QUANTITY_EDIT_MODE] != DBNull.Value)
               {
-                _money_collection_detail.bill_theoretical_count = (Decimal)(Int32)_row[4];
+                _money_collection_detail.bill_theoretical_count = (Decimal)(Int32)_row[MoneyCollectionConstants.SQL_COLUMN_THEORETICAL_QUANTITY_EDIT_MODE];
                 
                 if (_money_collection_detail.bill_theoretical_count < 0)
                 {
@@ -226,19 +227,19 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
                 _money_collection_detail.bill_real_vs_theo_count_diff = -_money_collection_detail.bill_theoretical_count;
               }
 
-              if (_row[5] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_THEORETICAL_MONEY_COLLECTION_ID] != DBNull.Value)
               {
-                _money_collection_detail.money_collection_id = (Int64)_row[5];
+                _money_collection_detail.money_collection_id = (Int64)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_THEORETICAL_MONEY_COLLECTION_ID];
               }
 
-              if (_row[6] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_VALIDATION_TYPE_EDIT_MODE] != DBNull.Value)
               {
-                _money_collection_detail.ticket_validation_type = (Int32)_row[6];
+                _money_collection_detail.ticket_validation_type = (Int32)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_VALIDATION_TYPE_EDIT_MODE];
               }
 
-              if (_row[7] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_ID] != DBNull.Value)
               {
-                _money_collection_detail.ticket_id = (Int64)_row[7];
+                _money_collection_detail.ticket_id = (Int64)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_ID];
               }
               else
               {
@@ -246,40 +247,40 @@ namespace Bralavia.Business.Cage.UseCases.Mappers
                 _money_collection_detail.ticket_id = -1;
               }
 
-              if (_row[8] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_REAL_MONEY_COLLECTION_ID] != DBNull.Value)
               {
-                _money_collection_detail.ticketd_collected_money_collection = (Int64)_row[8];
+                _money_collection_detail.ticketd_collected_money_collection = (Int64)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_REAL_MONEY_COLLECTION_ID];
               }
 
-              if (_row[11] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_CAGE_MOVEMENT_ID] != DBNull.Value)
               {
-                _money_collection_detail.ticket_cage_movement_id = (Int64)_row[11];
+                _money_collection_detail.ticket_cage_movement_id = (Int64)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_CAGE_MOVEMENT_ID];
               }
 
-              if (_row[9] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_TYPE] != DBNull.Value)
               {
-                _money_collection_detail.ticket_type = (Int32)_row[9];
+                _money_collection_detail.ticket_type = (Int32)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_TYPE];
               }
 
-              if (_row[10] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_STATUS] != DBNull.Value)
               {
-                _money_collection_detail.ticket_status = (TITO_TICKET_STATUS)_row[10];
+                _money_collection_detail.ticket_status = (TITO_TICKET_STATUS)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_STATUS];
               }
 
-              if (_row[12] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_AMOUNT_ISSUE] != DBNull.Value)
               {
-                _money_collection_detail.ticket_amount_issue = (Decimal)_row[12];
+                _money_collection_detail.ticket_amount_issue = (Decimal)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_AMOUNT_ISSUE];
               }
 
-              if (_row[13] != DBNull.Value)
+              if (_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_CURRENCY_ISSUE] != DBNull.Value)
               {
-                _money_collection_detail.ticket_currency_issue = (String)_row[13];
+                _money_collection_detail.ticket_currency_issue = (String)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_CURRENCY_ISSUE];
               }
             }
 
             else
             {
-              _money_collection_detail.coin_total_from_terminals = (Decimal)_row[2];
+              _money_collection_detail.coin_total_from_terminals = (Decimal)_row[MoneyCollectionConstants.SQL_COLUMN_TICKET_THEORETICAL_VALUE_EDIT_MODE];
             }
 
             // Ticket totals are added on top of the sums read from the collection row, and only

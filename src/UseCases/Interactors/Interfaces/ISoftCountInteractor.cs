@@ -186,10 +186,10 @@ namespace Bralavia.Business.Cage.UseCases.Interactors.Interfaces
         /// <param name="MachineIdType"></param>
         /// <param name="ModifiedField"></param>
         /// <param name="CollectionMode"></param>
-        /// <param name="DiscartedTickets"></param>
+        /// <param name="DiscardedTickets"></param>
         /// <param name="WorkingDay"></param>
         /// <param name="CollectionGT"></param>
-        bool CollectSoftCounts(ref DataTable MergedCollection, ref ImportedSoftCounts SoftCountObject, List<long> MoneyCollections, int UserID, string UserName, long CageSessionID, out DataTable TicketErrors, DB_TRX _trx, PartialCollectionType PartialType, PartialCollectionType KeepingImportData, long File1, long File2, ImportId MachineIdType, string ModifiedField, SoftCountDefinitions.COLLECTION_MODE CollectionMode, out DataTable DiscartedTickets, DateTime WorkingDay, bool CollectionGT);
+        bool CollectSoftCounts(ref DataTable MergedCollection, ref ImportedSoftCounts SoftCountObject, List<long> MoneyCollections, int UserID, string UserName, long CageSessionID, out DataTable TicketErrors, DB_TRX _trx, PartialCollectionType PartialType, PartialCollectionType KeepingImportData, long File1, long File2, ImportId MachineIdType, string ModifiedField, SoftCountDefinitions.COLLECTION_MODE CollectionMode, out DataTable DiscardedTickets, DateTime WorkingDay, bool CollectionGT);
 
         /// <summary>
         /// EditSoftCountMergedRows

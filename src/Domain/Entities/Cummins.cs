@@ -406,8 +406,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
             ((_i > 0 && (_i + 1) % 3000 == 0) ||
             _i + 1 == m_validated_ticket_lines.Length))
           {
-            var _tickets_by_ids_from_db_tmp = m_data_access_manager.TicketsRepository.GetTicketIdAndCurrencyByList(_tickets_numbers, _db_trx.SqlTransaction);
-            _tickets_by_ids_from_db.Merge(_tickets_by_ids_from_db_tmp);
+            _tickets_by_ids_from_db.Merge(m_data_access_manager.TicketsRepository.GetTicketIdAndCurrencyByList(_tickets_numbers, _db_trx.SqlTransaction));
             _tickets_numbers.Clear();
           }
         }

@@ -290,9 +290,7 @@ namespace Bralavia.Business.Cage.Domain.Entities
     /// <returns>Keys list</returns>
     public List<String> GetSoftCountIds()
     {
-      List<string> list = new List<string>(m_soft_count.Keys);
-
-      return list;
+      return new List<string>(m_soft_count.Keys);
     }
 
     /// <summary>
@@ -331,11 +329,11 @@ namespace Bralavia.Business.Cage.Domain.Entities
 
       try
       {
-        using (StringWriter _str_writter = new StringWriter())
+        using (StringWriter _str_writer = new StringWriter())
         {
-          _serializer.Serialize(_str_writter, _value);
+          _serializer.Serialize(_str_writer, _value);
 
-          return _str_writter.ToString();
+          return _str_writer.ToString();
         }
       }
       catch (Exception _ex)

@@ -61,7 +61,7 @@ namespace Bralavia.Business.Cage
       var currencyExchangeMapper = new CurrencyExchangeMapper();
 
       var moneyCollectionQuery = new MoneyCollectionQuery();
-      var moneyMapper = new MoneyCollectionMapper();
+      var moneyCollectionMapper = new MoneyCollectionMapper();
 
       var terminalQuery = new TerminalQuery();
       var terminalMapper = new TerminalMapper();
@@ -95,7 +95,7 @@ namespace Bralavia.Business.Cage
       var _cashierSessionRepository = new CashierSessionRepository(cashierSessionQuery, cashierSessionMapper);
       var _currencyRepository = new CurrencyRepository(currencyQuery, currencyMapper);
       var _currencyExchangeRepository = new CurrencyExchangeRepository(currencyExchangeQuery, currencyExchangeMapper);
-      var _moneyCollectionRepository = new MoneyCollectionRepository(moneyCollectionQuery, moneyMapper);
+      var _moneyCollectionRepository = new MoneyCollectionRepository(moneyCollectionQuery, moneyCollectionMapper);
       var _terminalRepository = new TerminalRepository(terminalQuery, terminalMapper);
       var _venueRepository = new VenueRepository(venueQuery, venueMapper);
       var _userRepository = new UserRepository(userQuery, userMapper);

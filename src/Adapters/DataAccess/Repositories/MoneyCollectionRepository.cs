@@ -353,10 +353,8 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
           _data_adapter.UpdateCommand.Parameters.Add("@pPartialCollectionTypeOnlyCash", SqlDbType.Int).Value = PartialCollectionType.ONLY_CASH;
           _data_adapter.UpdateCommand.Parameters.Add("@pPartialCollectionTypeUnknown", SqlDbType.Int).Value = PartialCollectionType.UNKNOWN;
 
-          // Closed statuses are sent as literal values 2 and 3; elsewhere they come from
-          // TITO_MONEY_COLLECTION_STATUS, so both must stay in step.
-          _data_adapter.UpdateCommand.Parameters.Add("@pStatusClosedImbalance", SqlDbType.BigInt).Value = 2;
-          _data_adapter.UpdateCommand.Parameters.Add("@pStatusClosedBalanced", SqlDbType.BigInt).Value = 3;
+          _data_adapter.UpdateCommand.Parameters.Add("@pStatusClosedImbalance", SqlDbType.BigInt).Value = (Int32)WELVOLIA.Common.TITO_MONEY_COLLECTION_STATUS.CLOSED_IMBALANCE;
+          _data_adapter.UpdateCommand.Parameters.Add("@pStatusClosedBalanced", SqlDbType.BigInt).Value = (Int32)WELVOLIA.Common.TITO_MONEY_COLLECTION_STATUS.CLOSED_BALANCED;
 
           // Only rows in Modified state run the update; their current column values fill the
           // SourceColumn parameters. If the update statement affects no row, the adapter throws

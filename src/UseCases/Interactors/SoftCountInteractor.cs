@@ -52,8 +52,8 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
         private bool GetSoftCountMoneyCollectionDetailDataTable(Int64 CollectionId, SoftCountDefinitions.COLLECTION_MODE CollectionMode, out DataTable SoftCountDetail)
         {
             DataRow[] _rows;
-            DataRow _row;
-            DataTable _datatable2;
+            DataRow _new_row;
+            DataTable _collection_datatable;
             DataTable _source_datatable = new DataTable();
             List<Int64> _collection_ids = new List<Int64>();
 
@@ -72,21 +72,21 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
                     {
                         return false;
                     }
-                    _datatable2 = _source_datatable.Clone();
-                    _datatable2.Rows.Clear();
+                    _collection_datatable = _source_datatable.Clone();
+                    _collection_datatable.Rows.Clear();
 
                     _rows = _source_datatable.Select("COLLECTION_ID = " + CollectionId);
-                    foreach (DataRow _row_aux in _rows)
+                    foreach (DataRow _source_row in _rows)
                     {
-                        _row = _datatable2.NewRow();
+                        _new_row = _collection_datatable.NewRow();
                         for (int i = 0; i < _source_datatable.Columns.Count; i++)
                         {
-                            _row[i] = _row_aux[i];
+                            _new_row[i] = _source_row[i];
                         }
-                        _datatable2.Rows.Add(_row);
+                        _collection_datatable.Rows.Add(_new_row);
                     }
 
-                    SoftCountDetail = _datatable2;
+                    SoftCountDetail = _collection_datatable;
 
                     return true;
                 }
@@ -1463,7 +1463,7 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
             Int32 _imp_index;
             SoftCount _soft_count = new SoftCount(DataAccessManager);
             String _merged_field = string.Empty;
-            Int32 _aux = 0;
+            Int32 _partial_type = 0;
 
             _imp_index = 0;
             SoftCountImport = new DataTable();
@@ -1559,9 +1559,9 @@ namespace Bralavia.Business.Cage.UseCases.Interactors
 
                             if (datarows != null && datarows.Length > 0)
                             {
-                                int.TryParse(dr["PARTIAL_TYPE"].ToString(), out _aux);
+                                int.TryParse(dr["PARTIAL_TYPE"].ToString(), out _partial_type);
                                 //Should exist and is diferent. Tecnically allow different file omit
-                                if (_aux > 0 && _aux< 4 && (!(SoftCountObject.m_soft_count.TryGetValue(datarows[0][_merged_field].ToString(), out _soft_count) && _soft_count != null && _soft_count.m_target_collection_id == (Int64)dr["COLLECTION_ID"])))
+                                if (_partial_type > 0 && _partial_type< 4 && (!(SoftCountObject.m_soft_count.TryGetValue(datarows[0][_merged_field].ToString(), out _soft_count) && _soft_count != null && _soft_count.m_target_collection_id == (Int64)dr["COLLECTION_ID"])))
                                 {
                                     dr["NON_IMPORT"] = SoftCountDefinitions.STATUS_DATA_CENTRAL.IMPORTED_NO_COLLECTOR;
                                     dr["CHECKED"] = false;

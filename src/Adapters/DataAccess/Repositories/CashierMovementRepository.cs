@@ -91,9 +91,9 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
                     _sql_cmd.Parameters.Add("@pCashierMovementCageCashierCollectTips", SqlDbType.Int).Value = 209;
                     _sql_cmd.Parameters.Add("@pCashierMovementCageCashierCollectTipsGamingTable", SqlDbType.Int).Value = 210;
 
-                    using (SqlDataAdapter _sql_dt = new SqlDataAdapter(_sql_cmd))
+                    using (SqlDataAdapter _sql_da = new SqlDataAdapter(_sql_cmd))
                     {
-                        _sql_dt.Fill(table);
+                        _sql_da.Fill(table);
                     }
                 }
 

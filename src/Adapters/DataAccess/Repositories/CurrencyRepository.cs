@@ -95,9 +95,9 @@ namespace Bralavia.Business.Cage.Adapters.DataAccess.Repositories
 
                     _sql_cmd.Parameters.Add("@pCageChipsColorCode", SqlDbType.NVarChar).Value = CageControlConstants.CHIPS_COLOR;
 
-                    using (SqlDataAdapter _sql_dt = new SqlDataAdapter(_sql_cmd))
+                    using (SqlDataAdapter _sql_da = new SqlDataAdapter(_sql_cmd))
                     {
-                        _sql_dt.Fill(table);
+                        _sql_da.Fill(table);
                     }
                 }
 
